@@ -1,0 +1,12 @@
+using System;
+
+namespace control_inventario_ce
+{
+    public static class StringExtensions
+    {
+        public static bool IsNullOrWhiteSpace(string value)
+        {
+            return value == null || value.Trim().Length == 0;
+        }
+    }
+  }

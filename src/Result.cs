@@ -1,0 +1,9 @@
+namespace control_inventario_ce
+{
+    public enum Result
+    {
+        OK,
+        FAIL,
+        ERROR_CONNECTION
+    }
+}

@@ -1,0 +1,135 @@
+using System;
+using System.Linq;
+using System.Windows.Forms;
+
+using control_inventario_ce.Data;
+
+namespace control_inventario_ce
+{
+    public partial class Finish : Form
+    {
+        private Service service;
+        private string pickingTarget;
+
+        public Finish(String target)
+        {
+            pickingTarget = target;
+            InitializeComponent();
+            service = new Service();
+            timer.Tick += new EventHandler(timer_Tick);
+            timer.Enabled = true;
+        }
+
+        private void timer_Tick(System.Object sender, EventArgs e)
+        {
+            timer.Enabled = false;
+
+            var result = service.CurrentDocument();
+            var finish = string.Empty;
+            try
+            {
+                if (result.type == "picking")
+                {
+                    finish = service.SendPicking(result);
+                }
+                else if (result.type == "transferencia")
+                {
+                    finish = service.SendPickingStockTransfer(result);
+                }
+                else if (result.type == "produccion")
+                {
+                    finish = service.SendProduction(result);
+                }
+                else if (result.type == "recepcion")
+                {
+                    finish = service.SendMerchandiseEntry();
+                }
+                else if (result.type == "reservacion")
+                {
+                    finish = service.SendMerchandiseEntry();
+                }
+                else
+                {
+                    finish = service.SendDocument();
+                }
+            }
+            catch (WMSConnectionException ex)
+            {
+                MessageBox.Show(ex.Message);
+                finish = "ERROR: Fallo el envio del documento, no fue posible hacer el envio";
+            }
+            catch (Exception ex)
+            {
+                finish = "ERROR: " + ex.Message;
+            }
+            
+            if (!finish.Contains("ERROR"))
+            {
+                this.title.Text = "DOCUMENTO REGISTRADO";
+                if (result.type == "picking")
+                {
+                    this.loading.Text = "Se ha efectuado el picking con numero: " + result.doc_entry + " correctamente en SAP";
+                }
+                else if (result.type == "recuento")
+                {
+                    this.loading.Text = "Se ha actualizado el recuento de inventario numero: " + result.doc_num + " correctamente en SAP";
+                }
+                else
+                {
+                    this.loading.Text = "Se han registrado los documento(s) en SAP con numero(s): " + finish;
+                }
+
+                this.description.Text = "";
+
+                this.volverBtn.Visible = false;
+                this.reintentarBtn.Visible = false;
+                this.finalizarBtn.Visible = true;
+            }
+            else
+            {
+                this.title.Text = "ERROR";
+                this.loading.Text = "Ha fallado el registro del documento en SAP";
+                this.description.Text = finish;
+
+                this.volverBtn.Visible = true;
+                this.reintentarBtn.Visible = true;
+                this.finalizarBtn.Visible = false;
+            }
+        }
+
+        private void toolbar_ButtonClick(object sender, ToolBarButtonClickEventArgs e)
+        {
+            if (e.Button.ToolTipText == "Volver")
+            {
+                volver_Click();
+            }
+            else if (e.Button.ToolTipText == "Reintentar")
+            {
+                reintentar_Click();
+            }
+            else if (e.Button.ToolTipText == "Finalizar")
+            {
+                finalizar_Click();
+            }
+        }
+
+        private void volver_Click()
+        {
+            this.Close();
+        }
+
+        private void reintentar_Click()
+        {
+            this.loading.Text = "Enviando documento...";
+            this.description.Text = "";
+            this.title.Text = "";
+
+            timer.Enabled = true;
+        }
+
+        private void finalizar_Click()
+        {
+            this.Close();
+        }
+    }
+}
