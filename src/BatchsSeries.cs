@@ -259,7 +259,7 @@ namespace control_inventario_ce
             this.Name = "BatchsSeries";
             this.Text = "Lotes/Series";
 
-            this.GotFocus += new System.EventHandler(this.BatchsSeries_GotFocus);
+            this.Activated += new System.EventHandler(this.BatchsSeries_GotFocus);
             this.panel1.ResumeLayout(false);
             this.ResumeLayout(false);
         }

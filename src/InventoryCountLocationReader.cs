@@ -53,7 +53,7 @@ namespace control_inventario_ce
             this.timer.Enabled = true;
             this.timer.Interval = 500;
 
-            this.GotFocus += new EventHandler(this.InventoryCountLocationReader_GotFocus);
+            this.Activated += new EventHandler(this.InventoryCountLocationReader_GotFocus);
             this.codeTxt.TextChanged += new EventHandler(this.codeTxt_TextChanged);
         }
 

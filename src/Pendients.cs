@@ -684,7 +684,7 @@ namespace control_inventario_ce
             this.Controls.Add(this.toolbar);
             this.Name = "Pendients";
             this.Text = "Pendientes";
-            this.GotFocus += new System.EventHandler(this.Pendients_GotFocus);
+            this.Activated += new System.EventHandler(this.Pendients_GotFocus);
             this.panel1.ResumeLayout(false);
             this.ResumeLayout(false);
         }

@@ -142,7 +142,7 @@ namespace control_inventario_ce
             this.InvoiceCheck.Checked = false;
 
             // eventos
-            this.GotFocus += new EventHandler(this.PickingTarget_GotFocus);
+            this.Activated += new EventHandler(this.PickingTarget_GotFocus);
             this.GuideCheck.CheckStateChanged += new EventHandler(this.GuideCheck_CheckStateChanged);
             this.InvoiceCheck.CheckStateChanged += new EventHandler(this.InvoiceCheck_CheckStateChanged);
         }

@@ -141,7 +141,7 @@ namespace control_inventario_ce
             this.timer.Interval = 1000;
             this.timer.Enabled = true;
 
-            this.GotFocus += new EventHandler(this.TransferWhs_GotFocus);
+            this.Activated += new EventHandler(this.TransferWhs_GotFocus);
         }
 
         private void TransferWhs_GotFocus(object sender, EventArgs e)

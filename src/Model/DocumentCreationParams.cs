@@ -19,6 +19,16 @@ namespace control_inventario_ce.Data
         public double ExchangeRate { get; set; }
     }
 
+    public class DocHeader
+    {
+        public int DocEntry { get; set; }
+        public int DocNum { get; set; }
+        public string CardCode { get; set; }
+        public string FolioPrefix { get; set; }
+        public string FolioNumber { get; set; }
+        public decimal? DocRate { get; set; }
+    }
+
     public class DocDetails
     {
         public string ItemCode { get; set; }

@@ -53,6 +53,22 @@ namespace control_inventario_ce.Data
         public DateTime PickDate { get; set; }
     }
 
+    public class ProductionOrder
+    {
+        public int DocEntry { get; set; }
+        public int DocNum { get; set; }
+        public string CardCode { get; set; }
+        public string CardName { get; set; }
+        public DateTime PostDate { get; set; }
+        public string ItemCode { get; set; }
+        public string Name { get; set; }
+        public string ManageBatch { get; set; }
+        public string ManageSerie { get; set; }
+        public string Sku { get; set; }
+        public int StockDocument { get; set; }
+        public string Warehouse { get; set; }
+    }
+
     public class _InventoryCount
     {
         public int DocNum { get; set; }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using Theme;
 using System.Data;
 using control_inventario_ce.Data;
 
@@ -459,7 +458,7 @@ namespace control_inventario_ce
             this.Controls.Add(this.toolbar);
             this.Name = "InventoryCount";
             this.Text = "Conteo Inventario";
-            this.GotFocus += new System.EventHandler(this.InventoryCount_GotFocus);
+            this.Activated += new System.EventHandler(this.InventoryCount_GotFocus);
             this.panel1.ResumeLayout(false);
             this.ResumeLayout(false);
         }

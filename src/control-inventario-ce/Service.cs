@@ -26,6 +26,15 @@ namespace control_inventario_ce
         public static String DashboardEndPoint { get; set; }
         public static String NameSpace { get; set; }
 
+        // Direccion del servidor WMS (ip:puerto), configurable con la variable de entorno WMS_SERVER
+        private static String Server
+        {
+            get
+            {
+                return Environment.GetEnvironmentVariable("WMS_SERVER") ?? "203.0.113.10:5001";
+            }
+        }
+
         public String ReadLocation
         {
             get
@@ -81,8 +90,8 @@ namespace control_inventario_ce
             this.company = this.Storage.Company();
             this.token = this.Storage.Token();
 
-            EndPoint = "http://203.0.113.10:5001/wmslite/api";
-            DashboardEndPoint = "http://203.0.113.10:5001/wmslite/dashboard/api";
+            EndPoint = "http://" + Server + "/wmslite/api";
+            DashboardEndPoint = "http://" + Server + "/wmslite/dashboard/api";
         }
 
         // Metodos genericos
@@ -760,7 +769,7 @@ namespace control_inventario_ce
             return string.Join("-", Date.Split('-').Reverse().ToArray());
         }
 
-        public String SendPicking(DocumentItem document)
+        public String SendPicking(DocumentItem document, String target)
         {
             
             try
@@ -768,6 +777,7 @@ namespace control_inventario_ce
                 
                 var parameters = new DocumentCreationParams();
                 parameters.AbsEntry = document.doc_entry;
+                parameters.Target = target;
                 parameters.PickingDetail = new List<PickingDocDetails>();
                 var products = this.Storage.Products(document.doc_entry.ToString(), document.type);
 
@@ -2855,7 +2865,7 @@ namespace control_inventario_ce
             
             try
             {
-                String serverIP = "203.0.113.10";
+                String serverIP = Server.Split(':')[0];
                 IPAddress ip;
                 
                 try
@@ -2867,7 +2877,7 @@ namespace control_inventario_ce
                     return false;
                 }
                 
-                var endPoint = new IPEndPoint(ip, 5001);
+                var endPoint = new IPEndPoint(ip, int.Parse(Server.Split(':')[1]));
                 ManualResetEvent connectDone = new ManualResetEvent(false);
 
                 // Try to connect with a very short timeout

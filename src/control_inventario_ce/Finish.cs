@@ -30,7 +30,7 @@ namespace control_inventario_ce
             {
                 if (result.type == "picking")
                 {
-                    finish = service.SendPicking(result);
+                    finish = service.SendPicking(result, pickingTarget);
                 }
                 else if (result.type == "transferencia")
                 {

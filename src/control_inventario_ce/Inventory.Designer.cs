@@ -184,7 +184,7 @@ namespace control_inventario_ce
             this.Controls.Add(this.toolbar);
             this.Name = "Inventory";
             this.Text = "Productos";
-            this.GotFocus += new System.EventHandler(this.Inventory_GotFocus);
+            this.Activated += new System.EventHandler(this.Inventory_GotFocus);
             this.panel1.ResumeLayout(false);
             this.ResumeLayout(false);
         }

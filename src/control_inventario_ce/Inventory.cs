@@ -295,6 +295,12 @@ namespace control_inventario_ce
                     send.Show();
                     return;
                 }
+                if (document.type == "picking")
+                {
+                    PickingTarget target = new PickingTarget();
+                    target.Show();
+                    return;
+                }
                 Finish finish = new Finish(null);
                 finish.Show();
             }

@@ -113,7 +113,7 @@ namespace control_inventario_ce
 
 			this.timer.Tick += new EventHandler(timer_Tick);
 
-			base.GotFocus += new EventHandler(HistoryLocationForm_GotFocus);
+			base.Activated += new EventHandler(HistoryLocationForm_GotFocus);
 		}
 
 		private void HistoryLocationForm_GotFocus(object sender, EventArgs e)

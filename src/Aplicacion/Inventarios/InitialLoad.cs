@@ -63,7 +63,7 @@ namespace control_inventario_ce
             this.service = new Service();
             this.loading.Visible = true; 
             this.timer.Tick +=new EventHandler(timer_Tick);
-            this.GotFocus += new EventHandler(InitialLoad_GotFocus);
+            this.Activated += new EventHandler(InitialLoad_GotFocus);
             
 		}
 

@@ -1,11 +1,11 @@
 using System;
 using System.Globalization;
 
-namespace control_inventario_ce
+namespace control_inventario_ce.Helpers
 {
     public static class DoubleExtensions
     {
-        public static bool TryParseDouble( string value, out double result)
+        public static bool TryParseDouble(this string value, out double result)
         {
             result = 0;
 

@@ -1,6 +1,6 @@
 using System;
 
-namespace control_inventario_ce
+namespace control_inventario_ce.Helpers
 {
     public static class StringExtensions
     {

@@ -302,7 +302,7 @@ namespace control_inventario_ce
             this.Controls.Add(this.toolbar);
             this.Name = "Audit";
             this.Text = "Auditoria";
-            this.GotFocus += this.Audit_GotFocus;
+            this.Activated += this.Audit_GotFocus;
             this.panel1.ResumeLayout(false);
             this.ResumeLayout(false);
         }

@@ -39,7 +39,7 @@ namespace control_inventario_ce
             this.document = this.service.CurrentDocument();
             this.title.Text = "RECEPCION N° " + this.document.doc_num;
             this.timer.Tick += new EventHandler(this.timer_Tick);
-            this.GotFocus += this.Confirmacion_GotFocus;
+            this.Activated += this.Confirmacion_GotFocus;
         }
 
         private void timer_Tick(object sender, EventArgs e)

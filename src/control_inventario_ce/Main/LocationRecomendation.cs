@@ -29,7 +29,7 @@ namespace control_inventario_ce
 				timer.Tick += timer_Tick;
 				timer.Interval = 1000;
 				timer.Enabled = true;
-				GotFocus += LocationRecomendation_GotFocus;
+				Activated += LocationRecomendation_GotFocus;
 			}
 			catch (Exception ex)
 			{

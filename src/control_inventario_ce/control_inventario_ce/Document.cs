@@ -745,7 +745,7 @@ namespace control_inventario_ce
 
             // En evento de foco recibido
             // un metodo que verifica si esta autenticado
-            this.GotFocus += new EventHandler(Document_GotFocus);
+            this.Activated += new EventHandler(Document_GotFocus);
         }
 
         private void Document_GotFocus(object sender, EventArgs e)
@@ -892,6 +892,11 @@ namespace control_inventario_ce
                 if (!this.service.ExistTransfer())
                 {
                     this.service.StartTransfer();
+                    TransferWhs transfer = new TransferWhs();
+                    transfer.Show();
+                }
+                else
+                {
                     Inventory inventory = new Inventory();
                     inventory.Show();
                 }
@@ -1028,7 +1033,7 @@ namespace control_inventario_ce
                 if (this.service == null) {
                     return;
                 }
-                UserInfo info = new UserInfo();
+                Config info = new Config();
                 info.Show();
             }
             catch (Exception ex)

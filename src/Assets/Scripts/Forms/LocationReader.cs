@@ -94,7 +94,7 @@ namespace control_inventario_ce
             this.timer.Tick += new System.EventHandler(this.timer_Tick);
             this.timer.Enabled = true;
             this.timer.Interval = 500;
-            this.GotFocus += new System.EventHandler(this.LocationReader_GotFocus);
+            this.Activated += new System.EventHandler(this.LocationReader_GotFocus);
             this.resetCheck.CheckStateChanged += new System.EventHandler(this.resetCheck_CheckStateChanged);
             this.manualCheck.CheckStateChanged += new System.EventHandler(this.manualCheck_CheckStateChanged);
             this.codeTxt.TextChanged += new System.EventHandler(this.codeTxt_TextChanged);

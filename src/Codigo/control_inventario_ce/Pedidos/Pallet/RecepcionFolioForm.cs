@@ -45,7 +45,7 @@ namespace control_inventario_ce
 				}
 
 				this.label3.Text = this.label3.Text + " - Moneda : " + this.document.currency;
-				this.GotFocus += new EventHandler(RecepcionFolioForm_GotFocus);
+				this.Activated += new EventHandler(RecepcionFolioForm_GotFocus);
 			}
 			catch (Exception ex)
 			{

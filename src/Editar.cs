@@ -1,0 +1,15 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+using control_inventario_ce.Data;
+
+namespace control_inventario_ce
+{
+    // PLACEHOLDER: to be replaced by the real form
+    public class Editar : Form
+    {
+        public Editar(Product product)
+        {
+        }
+    }
+}
