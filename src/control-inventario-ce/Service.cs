@@ -2199,6 +2199,7 @@ namespace control_inventario_ce
             if(destination != null)
             {
                 destination.stock_read = product.stock_read;
+                destination.batch_serie_quantity = product.batch_serie_quantity;
                 destination.location_type = "TO";
                 if(destination.location_quantity > 0)
                 {
