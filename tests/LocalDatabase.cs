@@ -12,6 +12,12 @@ namespace control_inventario_ce.Tests
     {
         protected LocalDatabase()
         {
+            NewDatabase();
+        }
+
+        // Services created from now on use a new, empty SQLite file: another handheld.
+        protected static void NewDatabase()
+        {
             string folder = Path.Combine(Path.GetTempPath(), "cice-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", folder);

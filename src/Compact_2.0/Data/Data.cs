@@ -1986,7 +1986,7 @@ namespace control_inventario_ce.Data
 
                         var listProd = Products.Values.ToList();
 
-                        listProd = listProd.Where(i => i.stock_document != (type == "_transferencia_" ? i.stock_read / 2 : i.stock_read)).ToList();
+                        listProd = listProd.Where(i => i.stock_document != (type == "transferencia" ? i.stock_read / 2 : i.stock_read)).ToList();
 
                         cmd.Dispose();
                         reader.Close();
