@@ -1,0 +1,116 @@
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using control_inventario_ce.Data;
+using Xunit;
+
+namespace control_inventario_ce.Tests
+{
+    // The new screens driven as a user does: their text boxes filled, then the button's action
+    // (needs an X display: .ci/run starts Xvfb).
+    public class ScreenTests : JobTest
+    {
+        private static T Control<T>(Form form, string name)
+        {
+            return (T)form.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+        }
+
+        private static object Press(Form form, string action)
+        {
+            return form.GetType().GetMethod(action, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, null);
+        }
+
+        private static string Type(Form form, string action, params string[] boxesAndTexts)
+        {
+            for (int i = 0; i < boxesAndTexts.Length; i += 2)
+            {
+                Control<TextBox>(form, boxesAndTexts[i]).Text = boxesAndTexts[i + 1];
+            }
+            Press(form, action);
+            return Control<Label>(form, "help").Text;
+        }
+
+        [Fact]
+        public void HomeLetsInOnlyAnActiveUserWithItsPassword()
+        {
+            var home = new Home();
+            Press(home, "LoadCompanies");
+            Control<ComboBox>(home, "companyCmb").SelectedIndex = 0;
+
+            Assert.Equal("Debes ingresar tu rut", Type(home, "continuar_Click", "rutTxt", " "));
+            Type(home, "continuar_Click", "rutTxt", "11111111-1", "passwordTxt", "654321");
+            Assert.Equal(control_inventario_ce.Login.UNAUTHORIZED, Press(home, "Authenticate"));
+            Assert.Equal("Rut o password incorrectos", Control<Label>(home, "help").Text);
+            Type(home, "continuar_Click", "rutTxt", "44444444-4", "passwordTxt", "123456");
+            Assert.Equal(control_inventario_ce.Login.UNAUTHORIZED, Press(home, "Authenticate"));
+            Assert.Equal("Usuario inactivo", Control<Label>(home, "help").Text);
+            Assert.False(new Service().IsAuth());
+
+            Type(home, "continuar_Click", "rutTxt", "11111111-1", "passwordTxt", "123456");
+            Assert.Equal(control_inventario_ce.Login.AUTHORIZED, Press(home, "Authenticate"));
+            Assert.Equal("11111111-1", new Service().ActiveUser.rut);
+        }
+
+        [Fact]
+        public void ReaderCodeBarAddsAPlainReadAndFillsTheBatchOfAQrRead()
+        {
+            var service = Login();
+            var reader = new ReaderCodeBar(Open(service, "recepcion", 4501), null);
+
+            Assert.Equal("La cantidad ingresada debe ser un numero entero mayor a 0", Type(reader, "read", "codeTxt", "A1000", "quantityTxt", "0"));
+            Type(reader, "read", "codeTxt", "7800000000024", "quantityTxt", "3");
+            Type(reader, "read", "codeTxt", "a1000", "quantityTxt", "2");
+            Type(reader, "read", "codeTxt", "CODIGO_SAP:B2000;LOTE:L-9001;SERIE:;FECHA_DE_VENCIMIENTO:31/01/2027;CONSUMIR_ANTES:;", "quantityTxt", "4");
+            Assert.Equal("El producto no pertenece al documento", Type(reader, "read", "codeTxt", "C5000", "quantityTxt", "1"));
+
+            Assert.Equal(new[] { "A1000 5  0 ", "B2000 4 L-9001 4 2027-01-31" },
+                Lines(service).Select(p => $"{p.itemcode} {p.stock_read} {p.batch_serie_number} {p.batch_serie_quantity} {p.batch_serie_expiration}"));
+        }
+
+        [Fact]
+        public void ReaderCodeBarReadsAtTheBinAndMirrorsTheRowForItsDestination()
+        {
+            var service = Login();
+            var reader = new ReaderCodeBar(Open(service, "transferencia", 501), "01-A-01-01");
+
+            Assert.Equal("El producto no corresponde a la ubicacion leida", Type(reader, "read", "codeTxt", "B2000", "quantityTxt", "1"));
+            Type(reader, "read", "codeTxt", "A1000", "quantityTxt", "5");
+
+            Assert.Equal(new[] { "FROM 01-A-01-01 5", "TO - 5" }, Lines(service).Where(p => p.itemcode == "A1000")
+                .Select(p => $"{p.location_type} {(string.IsNullOrEmpty(p.location) ? "-" : p.location)} {p.stock_read}").OrderBy(s => s));
+            Assert.Empty(service.GetProductsWithDifference("501", "transferencia").Where(p => p.itemcode == "A1000"));
+        }
+
+        [Fact]
+        public void ReaderInventoryCountAddsBlindRowsAtTheBinWithTheirBatch()
+        {
+            var service = Login();
+            Open(service, "recuento", 1702, "ciego");
+            var reader = new ReaderInventoryCount(null, null, "ciego", "01-A-01-01");
+
+            Assert.Equal("Producto guardado", Type(reader, "guardar_Click", "codeTxt", "7800000000017", "quantityTxt", "118"));
+            Type(reader, "continuar_Click", "codeTxt", "CODIGO_SAP:B2000;LOTE:L-2401;SERIE:;FECHA_DE_VENCIMIENTO:;CONSUMIR_ANTES:;");
+            Assert.Equal("Producto guardado", Type(reader, "guardar_Click", "quantityTxt", "40"));
+            Assert.Equal("Debes ingresar el lote/serie", Type(reader, "guardar_Click", "codeTxt", "B2000", "quantityTxt", "1", "batchTxt", ""));
+
+            Assert.Equal(new[] { "A1000 01-A-01-01 118 118 - 0", "B2000 01-A-01-01 40 40 L-2401 1" },
+                service.GetInventoryCount("702", "ciego").Select(i => $"{i.itemcode} {i.location} {i.quantity} {i.stock} {(i.batchs == "" ? "-" : i.batchs)} {i.linenum}"));
+        }
+
+        [Fact]
+        public void ReaderInventoryCountTakesOnlyTheSelectiveLinesOfTheBin()
+        {
+            var service = Login();
+            Open(service, "recuento", 1701, "selectivo");
+            var items = service.GetInventoryCount("701", "selectivo");
+            var reader = new ReaderInventoryCount(items, null, "selectivo", "01-A-01-02");
+
+            Assert.Equal("El producto no pertenece al recuento en esta ubicacion", Type(reader, "guardar_Click", "codeTxt", "A1000", "quantityTxt", "5"));
+            Type(reader, "guardar_Click", "codeTxt", "7800000000048", "quantityTxt", "38", "batchTxt", "L-2401");
+            Type(new ReaderInventoryCount(items, items[0], "selectivo", null), "guardar_Click", "quantityTxt", "119");
+
+            Assert.Equal(new[] { "A1000 01-A-01-01 119 120", "B2000 01-A-01-02 38 40" },
+                service.GetInventoryCount("701", "selectivo").Select(i => $"{i.itemcode} {i.location} {i.quantity} {i.stock}"));
+        }
+    }
+}
