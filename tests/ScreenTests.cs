@@ -78,7 +78,7 @@ namespace control_inventario_ce.Tests
 
             Assert.Equal(new[] { "FROM 01-A-01-01 5", "TO - 5" }, Lines(service).Where(p => p.itemcode == "A1000")
                 .Select(p => $"{p.location_type} {(string.IsNullOrEmpty(p.location) ? "-" : p.location)} {p.stock_read}").OrderBy(s => s));
-            Assert.Empty(service.GetProductsWithDifference("501", "transferencia").Where(p => p.itemcode == "A1000"));
+            Assert.DoesNotContain(service.GetProductsWithDifference("501", "transferencia"), p => p.itemcode == "A1000");
         }
 
         [Fact]
