@@ -264,7 +264,7 @@ namespace control_inventario_ce
 
                 // checkbox
                 check = new CheckBox();
-                check.CheckStateChanged += new EventHandler(this.check_CheckStateChanged);
+                check.CheckedChanged += new EventHandler(this.check_CheckStateChanged);
                 check.Location = new Point(3, 0);
                 check.Anchor = AnchorStyles.Left;
                 check.Name = "check" + i;
