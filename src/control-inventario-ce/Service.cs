@@ -1233,7 +1233,7 @@ namespace control_inventario_ce
                             };
                         }
 
-                        batchSerieNumbersDictionary[product.batch_serie_number].quantity += product.batch_serie_quantity;
+                        batchSerieNumbersDictionary[product.batch_serie_number].quantity += (!String.IsNullOrEmpty(product.location) && product.location != "-" ? product.location_quantity : product.batch_serie_quantity);
                     }
 
                     if(!String.IsNullOrEmpty(product.location))
