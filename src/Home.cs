@@ -186,7 +186,7 @@ namespace control_inventario_ce
             this.Controls.Add(this.panel1);
             this.Controls.Add(this.toolbar);
             this.Name = "Home";
-            // a Home opened by Logout covers the first one, which waits behind to end the app
+            // un Home abierto por Logout cubre al primero, que espera detras para cerrar la aplicacion
             this.StartPosition = FormStartPosition.CenterScreen;
             this.Text = "Control Inventario";
             this.panel1.ResumeLayout(false);

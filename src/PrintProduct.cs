@@ -29,7 +29,7 @@ namespace control_inventario_ce
 
         private Service service = new Service();
         private string operation;
-        // id carries the label quantity of each product (PrintProductForm reads it as LabelQuantity)
+        // id lleva la cantidad de etiquetas de cada producto (PrintProductForm la lee como LabelQuantity)
         private List<Product> products = new List<Product>();
         private int quantity;
         private bool Loaded;

@@ -123,7 +123,7 @@ namespace control_inventario_ce
             }
         }
 
-        // Parses, resolves and saves one read; returns the text for help
+        // Interpreta, busca y guarda una lectura; devuelve el texto para help
         private string save()
         {
             string code = this.codeTxt.Text.Trim();
@@ -248,7 +248,7 @@ namespace control_inventario_ce
                 }
                 return this.done(row, q);
             }
-            // BatchsSeries and SendProduction read the line total from stock_read of any row
+            // BatchsSeries y SendProduction leen el total de la linea del stock_read de cualquier fila
             int total = line[0].stock_read + q;
             row = line[0];
             if (b != "")
@@ -292,7 +292,7 @@ namespace control_inventario_ce
             return string.IsNullOrEmpty(p.location) || p.location == "-" || p.location_quantity == 0;
         }
 
-        // A new row with the same fields, a new id and no bin
+        // Una fila nueva con los mismos campos, otro id y sin ubicacion
         private Product copy(Product p)
         {
             Product c = JsonConvert.DeserializeObject<Product>(JsonConvert.SerializeObject(p));
