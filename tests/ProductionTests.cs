@@ -26,6 +26,26 @@ namespace control_inventario_ce.Tests
         }
 
         [Fact]
+        public void ProduccionBooksEachOfTwoBatchesPlacedInOneBin()
+        {
+            var service = Login();
+            Open(service, "produccion", 7001);
+            Read(service, "P4000", 20);
+            // Lote: PK-002 12 on the read row, PK-003 8 on a row added beside it.
+            Product first = Lines(service).Single(), second = Lines(service).Single();
+            first.batch_serie_number = "PK-002";
+            first.batch_serie_quantity = 12;
+            second.id = System.Guid.NewGuid().ToString();
+            second.batch_serie_number = "PK-003";
+            second.batch_serie_quantity = 8;
+            service.AssignProductBatchSeries(new List<Product> { first, second });
+            Place(service, "02-P-01", "P4000");
+            Assert.Equal("7501", service.SendProduction(service.CurrentDocument()));
+
+            Assert.Equal(new[] { "A1000 - 60", "P4000 PK-001 5", "P4000 PK-002 12", "P4000 PK-003 8" }, BinStock(service, "02-P-01"));
+        }
+
+        [Fact]
         public void PickingOtIssuesTheComponentsFromTheirBinsAndBatch()
         {
             var service = Login();

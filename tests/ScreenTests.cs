@@ -82,6 +82,28 @@ namespace control_inventario_ce.Tests
         }
 
         [Fact]
+        public void BatchsSeriesAddsLotsToTheReadLineThatUbicacionThenPlacesOnce()
+        {
+            var service = Login();
+            Open(service, "recepcion", 4501);
+            Read(service, "A1000", 100);
+            Read(service, "B2000", 50);
+            var lote = new BatchsSeries(Lines(service).Where(p => p.itemcode == "B2000").ToList());
+            foreach (string[] lot in new[] { new[] { "L-9001", "30" }, new[] { "L-9002", "20" } })
+            {
+                Control<TextBox>(lote, "numberText").Text = lot[0];
+                Control<TextBox>(lote, "quantityText").Text = lot[1];
+                Press(lote, "agregar_Click");
+            }
+            Press(lote, "guardar_Click");
+            Place(service, "01-A-01-02", "B2000");
+
+            Assert.Equal(new[] { "1 L-9001 01-A-01-02 30", "1 L-9002 01-A-01-02 20" }, Lines(service).Where(p => p.itemcode == "B2000")
+                .Select(p => $"{p.linenum} {p.batch_serie_number} {p.location} {p.location_quantity}").OrderBy(s => s));
+            Assert.Empty(service.GetProductsWithDifference("101", "recepcion"));
+        }
+
+        [Fact]
         public void ReaderInventoryCountAddsBlindRowsAtTheBinWithTheirBatch()
         {
             var service = Login();

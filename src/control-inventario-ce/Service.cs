@@ -1238,9 +1238,9 @@ namespace control_inventario_ce
 
                     if(!String.IsNullOrEmpty(product.location))
                     {
-                        if (!productPositionDictionary.ContainsKey(product.location))
+                        if (!productPositionDictionary.ContainsKey(product.location + "__" + product.batch_serie_number))
                         {
-                            productPositionDictionary[product.location] = new ProductPosition
+                            productPositionDictionary[product.location + "__" + product.batch_serie_number] = new ProductPosition
                             {
                                 batch_serie = product.batch_serie_number,
                                 code = product.location,
@@ -1248,7 +1248,7 @@ namespace control_inventario_ce
                             };
                         }
 
-                        productPositionDictionary[product.location].quantity += product.location_quantity;
+                        productPositionDictionary[product.location + "__" + product.batch_serie_number].quantity += product.location_quantity;
                     }
                 }
 
