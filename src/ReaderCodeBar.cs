@@ -198,6 +198,7 @@ namespace control_inventario_ce
                     row.location = this.location;
                     row.location_type = "FROM";
                     row.location_quantity = 0;
+                    row.stock_read = 0;
                     row.batch_serie_number = b;
                     row.batch_serie_expiration = exp;
                     row.batch_serie_quantity = 0;
@@ -206,10 +207,13 @@ namespace control_inventario_ce
                     row.warehouse_destination = this.document.target_warehouse;
                     this.products.Add(row);
                 }
-                row.location_quantity += q;
-                row.stock_read = row.location_quantity;
+                // Leido por codigo de barras: los lotes/series y su ubicacion se eligen en Lote, que agrega su destino
+                bool lote = managed && b == "";
+                if (!lote) row.location_quantity += q;
+                row.stock_read = lote ? row.stock_read + q : row.location_quantity;
                 if (b != "") row.batch_serie_quantity += q;
                 this.service.UpdateProduct(row);
+                if (lote) return this.done(row, q);
                 Product to = this.copy(row);
                 to.stock_read = this.products.Where(p => p.location_type == "FROM" && p.itemcode == row.itemcode && (p.batch_serie_number ?? "") == b && p.linenum == row.linenum).Sum(p => p.location_quantity);
                 to.batch_serie_quantity = b == "" ? 0 : to.stock_read;

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -15,9 +17,9 @@ namespace control_inventario_ce.Tests
             return (T)form.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
         }
 
-        private static object Press(Form form, string action)
+        private static object Press(Form form, string action, params object[] arguments)
         {
-            return form.GetType().GetMethod(action, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, null);
+            return form.GetType().GetMethod(action, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, arguments);
         }
 
         private static string Type(Form form, string action, params string[] boxesAndTexts)
@@ -101,6 +103,38 @@ namespace control_inventario_ce.Tests
             Assert.Equal(new[] { "1 L-9001 01-A-01-02 30", "1 L-9002 01-A-01-02 20" }, Lines(service).Where(p => p.itemcode == "B2000")
                 .Select(p => $"{p.linenum} {p.batch_serie_number} {p.location} {p.location_quantity}").OrderBy(s => s));
             Assert.Empty(service.GetProductsWithDifference("101", "recepcion"));
+        }
+
+        [Fact]
+        public void TransferenciaTakesTheLotOfABarcodeReadThroughLoteAndPlacesItAfterAReset()
+        {
+            var service = Login();
+            service.StartTransfer();
+            DocumentItem transfer = service.CurrentDocument();
+            transfer.initial_warehouse = "01";
+            transfer.target_warehouse = "01";
+            service.UpdateTransferWarehouses(transfer);
+            Type(new ReaderCodeBar(Lines(service), "01-B-01-01"), "read", "codeTxt", "7800000000048", "quantityTxt", "5");
+
+            var lote = new BatchsSeries(Lines(service).Where(p => p.stock_read != 0).ToList());
+            Assert.Equal("B2000: 5", Control<Label>(lote, "productLabel").Text);
+            // '*': BatchSerieSelection keeps L-2402 x5 of the item's lots, then Lote gets the focus back
+            BatchSerieNumber lot = service.GetBatchSeries("B2000", "01", "LOTE").Single(b => b.number == "L-2402");
+            lot.quantity = 5;
+            service.SetBatchSerieTemp(new List<BatchSerieNumber> { lot });
+            lote.GetType().GetField("WAIT", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(lote, true);
+            Press(lote, "BatchsSeries_GotFocus", null, EventArgs.Empty);
+            Press(lote, "guardar_Click");
+
+            // Ubicacion with Resetear: LocationReader hands the TO rows to LocationSelection, whose one row is ticked
+            var place = new LocationSelection(Lines(service).Where(p => p.location_type == "TO").ToList(), "01", "01-A-01-02", true);
+            Press(place, "LoadPanels");
+            Control<Dictionary<int, int>>(place, "selected")[0] = 1;
+            Press(place, "seleccionar_Click");
+            Assert.Equal("9501", service.SendDocument());
+
+            Assert.Equal(new[] { "B2000 L-2402 20" }, BinStock(service, "01-B-01-01"));
+            Assert.Equal(new[] { "B2000 L-2401 40", "B2000 L-2402 5" }, BinStock(service, "01-A-01-02"));
         }
 
         [Fact]
