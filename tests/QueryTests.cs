@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using control_inventario_ce.Data;
 using Xunit;
 
@@ -86,7 +87,8 @@ namespace control_inventario_ce.Tests
                 Products = new List<Product> { screw }.Select(i => new ProductInfo { Code = i.itemcode, Company = "", LabelQuantity = i.id, Name = i.name, Sku = i.sku }).ToList(),
             });
 
-            Assert.Contains(Server.Log, line => line.Contains("POST /wmslite/dashboard/api/products/barcodelabels/print -> 200"));
+            // The server writes its line once the answer is out, so it may reach the log a moment after the call returns.
+            Assert.True(SpinWait.SpinUntil(() => Server.Log.Any(line => line.Contains("POST /wmslite/dashboard/api/products/barcodelabels/print -> 200")), 10000));
         }
     }
 }
