@@ -12,11 +12,7 @@ namespace control_inventario_ce.Tests
         public void ATransferOfMoreThanTheBinHoldsIsRefusedAndKeptForReintentar()
         {
             var service = Login();
-            service.StartTransfer();
-            DocumentItem transfer = service.CurrentDocument();
-            transfer.initial_warehouse = "01";
-            transfer.target_warehouse = "02";
-            service.UpdateTransferWarehouses(transfer);
+            Transfer(service, "01", "02");
             Take(service, "01-A-01-01", "A1000", 130);
 
             var error = Assert.ThrowsAny<Exception>(() => service.SendDocument());

@@ -98,6 +98,16 @@ namespace control_inventario_ce.Tests
             service.AssignProductLocations(rows);
         }
 
+        // Transferencia: StartTransfer, then Bodegas (TransferWhs) Confirmar with the source and target warehouses.
+        protected static void Transfer(Service service, string origin, string target)
+        {
+            service.StartTransfer();
+            DocumentItem transfer = service.CurrentDocument();
+            transfer.initial_warehouse = origin;
+            transfer.target_warehouse = target;
+            service.UpdateTransferWarehouses(transfer);
+        }
+
         // Transferencia en Bodega, Leer: LocationReader on the source bin, then ReaderCodeBar reading an item
         // there: a FROM row at the bin, and its TO row holding the quantity still to place.
         protected static void Take(Service service, string bin, string code, int quantity)

@@ -109,11 +109,7 @@ namespace control_inventario_ce.Tests
         public void TransferenciaTakesTheLotOfABarcodeReadThroughLoteAndPlacesItAfterAReset()
         {
             var service = Login();
-            service.StartTransfer();
-            DocumentItem transfer = service.CurrentDocument();
-            transfer.initial_warehouse = "01";
-            transfer.target_warehouse = "01";
-            service.UpdateTransferWarehouses(transfer);
+            Transfer(service, "01", "01");
             Type(new ReaderCodeBar(Lines(service), "01-B-01-01"), "read", "codeTxt", "7800000000048", "quantityTxt", "5");
 
             var lote = new BatchsSeries(Lines(service).Where(p => p.stock_read != 0).ToList());

@@ -12,11 +12,7 @@ namespace control_inventario_ce.Tests
         {
             var service = Login();
             Assert.False(service.ExistTransfer());
-            service.StartTransfer();
-            DocumentItem transfer = service.CurrentDocument();
-            transfer.initial_warehouse = "01";
-            transfer.target_warehouse = "01";
-            service.UpdateTransferWarehouses(transfer);
+            Transfer(service, "01", "01");
             Assert.Empty(Lines(service));
 
             Take(service, "01-RECEPCION", "7800000000017", 30);
