@@ -26,6 +26,7 @@ namespace control_inventario_ce
         private string productWarehouse;
         private Dictionary<int, int> selected = new Dictionary<int, int>();
         private Dictionary<int, int> quantities = new Dictionary<int, int>();
+        private Dictionary<int, int> availableQuantities = new Dictionary<int, int>();
 
         public BatchSerieSelection(Product _product, string _warehouse, int _productQuantity)
         {
@@ -224,6 +225,16 @@ namespace control_inventario_ce
                     return;
                 }
 
+                if (item.quantity > this.availableQuantities[index])
+                {
+                    this.loading.Text = "La cantidad del lote " + item.number + " no puede ser mayor a " + this.availableQuantities[index];
+                    this.loading.Visible = true;
+                    this.loading.BringToFront();
+                    this.timer.Interval = 3000; // 3 segundos
+                    this.timer.Enabled = true;
+                    return;
+                }
+
                 sumq += item.quantity;
                 selectedItems.Add(item);
             }
@@ -312,6 +323,7 @@ namespace control_inventario_ce
                 panel.Controls.Add(available);
 
                 this.quantities.Add(i, Convert.ToInt32(text.Text));
+                this.availableQuantities.Add(i, item.quantity);
 
                 // agregamos el panel al container
                 this.container.Controls.Add(panel);

@@ -10,6 +10,8 @@ namespace control_inventario_ce.Tests
         public void RecepcionOcWithItsFolioReceivesIntoThePlacedBinAndTheRestIntoTheSystemBin()
         {
             var service = Login();
+            Assert.Equal(new[] { "despacho", "recepcion", "reservacion", "recuento", "transferencia", "picking", "picking_ot", "produccion" },
+                service.GetDocuments("all").Select(d => d.type).Distinct());
             var lines = Open(service, "recepcion", 4501);
             Assert.Equal(new[] { "A1000 100", "B2000 50" }, lines.Select(p => p.itemcode + " " + p.stock_document));
 

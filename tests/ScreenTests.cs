@@ -134,6 +134,20 @@ namespace control_inventario_ce.Tests
         }
 
         [Fact]
+        public void BatchSerieSelectionTakesNoMoreOfASerialThanTheBinHolds()
+        {
+            var service = Login();
+            var selection = new BatchSerieSelection(new Product { itemcode = "S3000", manage_serie = 1 }, "01", 2);
+            Press(selection, "timer_Tick", null, EventArgs.Empty);
+            selection.Controls.Find("text0", true)[0].Text = "2";
+            ((CheckBox)selection.Controls.Find("check1", true)[0]).Checked = false;
+            Press(selection, "seleccionar_Click");
+
+            Assert.Equal("La cantidad del lote SN001 no puede ser mayor a 1", Control<Label>(selection, "loading").Text);
+            Assert.Null(service.GetBatchSerieTemp());
+        }
+
+        [Fact]
         public void ReaderInventoryCountAddsBlindRowsAtTheBinWithTheirBatch()
         {
             var service = Login();

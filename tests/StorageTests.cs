@@ -87,6 +87,19 @@ namespace control_inventario_ce.Tests
 
             Assert.Equal("FE:12345:950,5", service.GetFolioInformation("102"));
             Assert.Null(service.GetFolioInformation("999"));
+
+            // a whole rate is stored as a number, not as text
+            service.SetFolioInformation("102", "FE", "12345", 950m);
+            Assert.Equal("FE:12345:950", service.GetFolioInformation("102"));
+        }
+
+        [Fact]
+        public void ALocalFileThatIsNoDatabaseGivesItsErrorInsteadOfRetryingForever()
+        {
+            var storage = new Data.Data();
+            System.IO.File.WriteAllText(storage.DbPath, "no es una base de datos");
+
+            Assert.Throws<System.Data.SQLite.SQLiteException>(() => storage.Document());
         }
     }
 }

@@ -363,7 +363,7 @@ namespace control_inventario_ce
                     data.Add(document);
                 }
             }
-            else if(type == "recepcion" || type == "all")
+            if (type == "recepcion" || type == "all")
             {
                 foreach (PurchaseOrder order in documents.PurchaseOrders)
                 {
@@ -386,7 +386,7 @@ namespace control_inventario_ce
                     data.Add(document);
                 }
             }
-            else if (type == "reservacion" || type == "all")
+            if (type == "reservacion" || type == "all")
             {
                 foreach (PurchaseOrder order in documents.ReservationInvoices)
                 {
@@ -409,7 +409,7 @@ namespace control_inventario_ce
                     data.Add(document);
                 }
             }
-            else if (type == "recuento" || type == "all")
+            if (type == "recuento" || type == "all")
             {
                 foreach (_InventoryCount count in documents.InventoryCounts)
                 {
@@ -429,7 +429,7 @@ namespace control_inventario_ce
                     data.Add(document);
                 }
             }
-            else if (type == "transferencia" || type == "all")
+            if (type == "transferencia" || type == "all")
             {
                 foreach( InventoryTransferRequest transfer in documents.TransferRequests)
                 {
@@ -449,7 +449,7 @@ namespace control_inventario_ce
                     data.Add(document);
                 }
             }
-            else if(type == "picking" || type == "all")
+            if (type == "picking" || type == "all")
             {
                 foreach(PickingList picking in documents.Pickings)
                 {
@@ -469,7 +469,7 @@ namespace control_inventario_ce
                     data.Add(document);
                 }
             }
-            else if(type == "picking_ot" || type == "all")
+            if (type == "picking_ot" || type == "all")
             {
                 foreach(ProductionOrder production in documents.PickingsProduction)
                 {
@@ -489,7 +489,7 @@ namespace control_inventario_ce
                     data.Add(document);
                 }
             }
-            else if(type == "produccion" || type == "all")
+            if (type == "produccion" || type == "all")
             {
                 foreach (ProductionOrder order in documents.ProductionOrders)
                 {

@@ -17,6 +17,7 @@ namespace control_inventario_ce
         private Service service;
         private string operation;
         private bool RequireClose;
+        private bool _ignoreGotFocus;
 
 		protected override void Dispose(bool disposing)
 		{
@@ -98,6 +99,7 @@ namespace control_inventario_ce
                 doc.Show();
             }catch(WMSConnectionException wmsex)
             {
+                this._ignoreGotFocus = true;
                 MessageBox.Show(wmsex.Message);
                 this.loading.Text = "Fallo la carga de la informacion inicial. Revisa el estado de tu conexion y vuelve a abrir la aplicacion para intentar la carga nuevamente";
                 this.loading.Visible = true;
@@ -113,6 +115,12 @@ namespace control_inventario_ce
             if(this.RequireClose)
             {
                 this.Close();
+                return;
+            }
+
+            if (this._ignoreGotFocus)
+            {
+                this._ignoreGotFocus = false;
                 return;
             }
             

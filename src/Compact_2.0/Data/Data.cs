@@ -278,7 +278,7 @@ namespace control_inventario_ce.Data
                     return Command(sql);
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return Command(sql);
@@ -304,7 +304,7 @@ namespace control_inventario_ce.Data
                     return Command(sql, parameters);
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return Command(sql, parameters);
@@ -411,7 +411,7 @@ namespace control_inventario_ce.Data
                     return isAuth();
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return isAuth();
@@ -448,7 +448,7 @@ namespace control_inventario_ce.Data
                     return SetUser(user);
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return SetUser(user);
@@ -505,7 +505,7 @@ namespace control_inventario_ce.Data
                     return this.User();
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return this.User();
@@ -534,7 +534,7 @@ namespace control_inventario_ce.Data
                     return SetCompany(CompanyCode);
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return SetCompany(CompanyCode);
@@ -572,7 +572,7 @@ namespace control_inventario_ce.Data
                     return this.Company();
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return this.Company();
@@ -601,7 +601,7 @@ namespace control_inventario_ce.Data
                     return SetReadLocation(Code);
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return SetReadLocation(Code);
@@ -639,7 +639,7 @@ namespace control_inventario_ce.Data
                     return this.ReadLocation();
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return this.ReadLocation();
@@ -672,7 +672,7 @@ namespace control_inventario_ce.Data
                     return SetFolioInformation(id, type, folio, tasaCambio);
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return SetFolioInformation(id, type, folio, tasaCambio);
@@ -685,7 +685,7 @@ namespace control_inventario_ce.Data
             {
                 if (sqlite != null && sqlite.State == System.Data.ConnectionState.Open)
                 {
-                    var cmd = new System.Data.SQLite.SQLiteCommand("SELECT type, folio, tasa_cambio FROM folio_info WHERE document_id = @id;", sqlite);
+                    var cmd = new System.Data.SQLite.SQLiteCommand("SELECT type, folio, CAST(tasa_cambio AS TEXT) FROM folio_info WHERE document_id = @id;", sqlite);
                     cmd.Parameters.Add(TextParameter("@id", id));
                     var reader = cmd.ExecuteReader();
 
@@ -729,7 +729,7 @@ namespace control_inventario_ce.Data
                     return ReadFolioInformation(id);
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return ReadFolioInformation(id);
@@ -758,7 +758,7 @@ namespace control_inventario_ce.Data
                     return SetToken(Token);
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return SetToken(Token);
@@ -796,7 +796,7 @@ namespace control_inventario_ce.Data
                     return this.Token();
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return this.Token();
@@ -830,7 +830,7 @@ namespace control_inventario_ce.Data
                     return ExistDocument();
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return ExistDocument();
@@ -868,7 +868,7 @@ namespace control_inventario_ce.Data
                     return ExistDocuments(type);
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return ExistDocuments(type);
@@ -904,7 +904,7 @@ namespace control_inventario_ce.Data
                     return ExistDocumentById(type, docentry);
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return ExistDocumentById(type, docentry);
@@ -941,7 +941,7 @@ namespace control_inventario_ce.Data
                     return SetDocument(document);
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return SetDocument(document);
@@ -976,7 +976,7 @@ namespace control_inventario_ce.Data
                     return AddDocument(document);
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return AddDocument(document);
@@ -1025,7 +1025,7 @@ namespace control_inventario_ce.Data
                     return UpdateDocument(document);
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return UpdateDocument(document);
@@ -1084,7 +1084,7 @@ namespace control_inventario_ce.Data
                     return this.Document();
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return this.Document();
@@ -1141,7 +1141,7 @@ namespace control_inventario_ce.Data
                     return this.InputDocument();
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return this.InputDocument();
@@ -1198,7 +1198,7 @@ namespace control_inventario_ce.Data
                     return this.OutputDocument();
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return this.OutputDocument();
@@ -1255,7 +1255,7 @@ namespace control_inventario_ce.Data
                     return this.TransferDocument();
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return this.TransferDocument();
@@ -1291,7 +1291,7 @@ namespace control_inventario_ce.Data
                     return WithPendients();
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return WithPendients();
@@ -1353,7 +1353,7 @@ namespace control_inventario_ce.Data
                     return Documents(type);
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return Documents(type);
@@ -1391,7 +1391,7 @@ namespace control_inventario_ce.Data
                     return ExistProduct(itemcode, doc_number, type);
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return ExistProduct(itemcode, doc_number, type);
@@ -1427,7 +1427,7 @@ namespace control_inventario_ce.Data
                     return ExistProductById(id);
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return ExistProductById(id);
@@ -1471,7 +1471,7 @@ namespace control_inventario_ce.Data
                     return Warehouses();
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return Warehouses();
@@ -1509,7 +1509,7 @@ namespace control_inventario_ce.Data
                     return ExistProducts(doc_number, type);
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return ExistProducts(doc_number, type);
@@ -1533,7 +1533,7 @@ namespace control_inventario_ce.Data
                     return UpdateStock(stock, id);
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return UpdateStock(stock, id);
@@ -1557,7 +1557,7 @@ namespace control_inventario_ce.Data
                     return UpdateWarehouse(id, warehouse);
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return UpdateWarehouse(id, warehouse);
@@ -1581,7 +1581,7 @@ namespace control_inventario_ce.Data
                     return UpdateLocation(location, location_quantity, id);
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return UpdateLocation(location, location_quantity, id);
@@ -1608,7 +1608,7 @@ namespace control_inventario_ce.Data
                     return UpdatePositions(product);
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return UpdatePositions(product);
@@ -1635,7 +1635,7 @@ namespace control_inventario_ce.Data
                     return UpdateBatchSeries(product);
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return UpdateBatchSeries(product);
@@ -1688,7 +1688,7 @@ namespace control_inventario_ce.Data
                     return GetBatchSerieTemp();
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return GetBatchSerieTemp();
@@ -1722,7 +1722,7 @@ namespace control_inventario_ce.Data
                     return SetBatchSerieTemp(items);
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return SetBatchSerieTemp(items);
@@ -1745,7 +1745,7 @@ namespace control_inventario_ce.Data
                     RemoveBatchSerieTemp();
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 RemoveBatchSerieTemp();
@@ -1779,7 +1779,7 @@ namespace control_inventario_ce.Data
                     return SaveWarehouses(warehouses);
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return SaveWarehouses(warehouses);
@@ -1817,7 +1817,7 @@ namespace control_inventario_ce.Data
                     return AddProduct(product);
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return AddProduct(product);
@@ -1845,7 +1845,7 @@ namespace control_inventario_ce.Data
                     return SaveProductInventory(product);
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return SaveProductInventory(product);
@@ -1915,7 +1915,7 @@ namespace control_inventario_ce.Data
                     return CleanInventory();
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return CleanInventory();
@@ -2007,7 +2007,7 @@ namespace control_inventario_ce.Data
                     return this.ProductsWithDifference(doc_number, type);
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return this.ProductsWithDifference(doc_number, type);
@@ -2082,7 +2082,7 @@ namespace control_inventario_ce.Data
                     return this.Products(doc_number, type);
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return this.Products(doc_number, type);
@@ -2107,7 +2107,7 @@ namespace control_inventario_ce.Data
                     return CleanInventoryCount(number);
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return CleanInventoryCount(number);
@@ -2166,7 +2166,7 @@ namespace control_inventario_ce.Data
                     return InventoryCountOpen(number);
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return InventoryCountOpen(number);
@@ -2206,7 +2206,7 @@ namespace control_inventario_ce.Data
                     return ExistInInventoryCount(number, itemcode, warehouse, location);
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return ExistInInventoryCount(number, itemcode, warehouse, location);
@@ -2231,7 +2231,7 @@ namespace control_inventario_ce.Data
                     return AddInventoryCountLocationItem(document_number, item);
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return AddInventoryCountLocationItem(document_number, item);
@@ -2281,7 +2281,7 @@ namespace control_inventario_ce.Data
                     return InventoryCountOpenLocations(number);
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return InventoryCountOpenLocations(number);
@@ -2311,7 +2311,7 @@ namespace control_inventario_ce.Data
                     return AddInventoryCountItem(item);
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return AddInventoryCountItem(item);
@@ -2340,7 +2340,7 @@ namespace control_inventario_ce.Data
                     return UpdateInventoryCountItem(item);
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return UpdateInventoryCountItem(item);
@@ -2368,7 +2368,7 @@ namespace control_inventario_ce.Data
                     return RemoveInventoryCountItem(item);
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return RemoveInventoryCountItem(item);
@@ -2397,7 +2397,7 @@ namespace control_inventario_ce.Data
                     return RemoveSameProductDestination(itemcode, batch_serie_number, linenum, document_number, document_type, location_type);
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return RemoveSameProductDestination(itemcode, batch_serie_number, linenum, document_number, document_type, location_type);
@@ -2471,7 +2471,7 @@ namespace control_inventario_ce.Data
                     return GetSameProductDestination(itemcode, batch_serie_number, linenum, document_number, document_type, location_type);
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return GetSameProductDestination(itemcode, batch_serie_number, linenum, document_number, document_type, location_type);
@@ -2507,7 +2507,7 @@ namespace control_inventario_ce.Data
                     return RemoveProduct(itemcode, document_number, document_type, location_type);
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return RemoveProduct(itemcode, document_number, document_type, location_type);
@@ -2531,7 +2531,7 @@ namespace control_inventario_ce.Data
                     return RemoveProductById(id);
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return RemoveProductById(id);
@@ -2556,7 +2556,7 @@ namespace control_inventario_ce.Data
                     return RemoveProductByLineNum(LineNum);
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return RemoveProductByLineNum(LineNum);
@@ -2582,7 +2582,7 @@ namespace control_inventario_ce.Data
                     }
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 CleanDocuments();
@@ -2608,7 +2608,7 @@ namespace control_inventario_ce.Data
                     }
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 CleanDocument();
@@ -2633,7 +2633,7 @@ namespace control_inventario_ce.Data
                     }
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 RemoveDocument(document_number, type);
@@ -2662,7 +2662,7 @@ namespace control_inventario_ce.Data
                     return SetLastSync(item);
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return SetLastSync(item);
@@ -2707,7 +2707,7 @@ namespace control_inventario_ce.Data
                     return LastSync();
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return LastSync();
@@ -2732,7 +2732,7 @@ namespace control_inventario_ce.Data
                     }
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 SaveCurrentInventoryCountLineNum(linenum);
@@ -2769,7 +2769,7 @@ namespace control_inventario_ce.Data
                     return GetCurrentInventoryCountLineNum();
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return GetCurrentInventoryCountLineNum();
@@ -2794,7 +2794,7 @@ namespace control_inventario_ce.Data
                     }
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 SaveTempLocations(locations);
@@ -2832,7 +2832,7 @@ namespace control_inventario_ce.Data
                     return GetTempLocations();
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return GetTempLocations();
@@ -2889,7 +2889,7 @@ namespace control_inventario_ce.Data
                     }
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 SaveLocations(locations);
@@ -2939,7 +2939,7 @@ namespace control_inventario_ce.Data
                     return GetLocationsByWarehouse(warehouse);
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return GetLocationsByWarehouse(warehouse);
@@ -2976,7 +2976,7 @@ namespace control_inventario_ce.Data
                     return ValidateLocation(location);
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return ValidateLocation(location);
@@ -3009,7 +3009,7 @@ namespace control_inventario_ce.Data
                     }
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 SaveTransientLocations(locations);
@@ -3054,7 +3054,7 @@ namespace control_inventario_ce.Data
                     return GetTransientLocations();
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return GetTransientLocations();
@@ -3078,7 +3078,7 @@ namespace control_inventario_ce.Data
                     }
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 FinishInitialLoad();
@@ -3102,7 +3102,7 @@ namespace control_inventario_ce.Data
                     }
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 ResetInitialLoad();
@@ -3137,7 +3137,7 @@ namespace control_inventario_ce.Data
                     return IsInitialLoadFinished();
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return IsInitialLoadFinished();
@@ -3161,7 +3161,7 @@ namespace control_inventario_ce.Data
                     }
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 SetPickingSelected(docEntry);
@@ -3196,7 +3196,7 @@ namespace control_inventario_ce.Data
                     return ExistPickingSelected(docEntry);
                 }
             }
-            catch (Exception ex)
+            catch (ObjectDisposedException ex)
             {
                 sqlite = null;
                 return ExistPickingSelected(docEntry);

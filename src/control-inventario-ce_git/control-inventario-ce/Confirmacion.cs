@@ -118,9 +118,10 @@ namespace control_inventario_ce
                     this.ubicaciones_Click();
                 }
             }
-            catch
+            catch (Exception ex)
             {
-
+                this._ignoreGotFocus = true;
+                MessageBox.Show(ex.Message);
             }
         }
 
@@ -174,12 +175,13 @@ namespace control_inventario_ce
                 DataView dv = new DataView(dt);
                 this.productList.DataSource = dv;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 this.productList.Visible = false;
-                this.loading.Text = "Debes seleccionar un producto de la lista";
+                this.loading.Text = ex is ArgumentOutOfRangeException ? "Debes seleccionar un producto de la lista" : "Fallo la confirmacion del producto: " + ex.Message;
                 this.loading.Visible = true;
-                this.operation = "message";
+                this.operation = "loading";
+                this.reload = true;
                 this.timer.Interval = 1000;
                 this.timer.Enabled = true;
             }
@@ -213,9 +215,10 @@ namespace control_inventario_ce
                     reader.Show();
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                this._ignoreGotFocus = true;
+                MessageBox.Show(ex.Message);
             }
         }
 

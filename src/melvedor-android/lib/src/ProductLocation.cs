@@ -337,6 +337,7 @@ namespace control_inventario_ce
                 }
 
                 itemList.Enabled = false;
+                locationList.Items.Clear();
 
                 foreach (var item in items)
                 {
@@ -471,7 +472,7 @@ namespace control_inventario_ce
 
                     Product productBatchSerie = product.Find(p => p.batch_serie_number == batchSerie && (p.location == positionSelected.position || string.IsNullOrEmpty(p.location)));
 
-                    if (positionSelected.stock > batchSerieQuantities[batchSerie])
+                    if (positionSelected.stock < 0 || positionSelected.stock > batchSerieQuantities[batchSerie])
                     {
                         return;
                     }
@@ -526,7 +527,7 @@ namespace control_inventario_ce
                 {
                     Product productPosition = product.Find(p => p.location == positionSelected.position || string.IsNullOrEmpty(p.location));
 
-                    if (positionSelected.stock > productQuantity)
+                    if (positionSelected.stock < 0 || positionSelected.stock > productQuantity)
                     {
                         return;
                     }
