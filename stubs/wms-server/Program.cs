@@ -1,7 +1,7 @@
 // wms-server: the stand-in for the WMS-lite REST server that fronts SAP Business One, used for runs and
 // tests of control-inventario-ce (the real server can't be had here). It serves the endpoints the client
-// calls (see shared specs server-api.md and the README override), from in-memory state loaded at start
-// from seed.json beside it; the state is never written back. Usage: wms-server <port> [seed.json]
+// calls, from in-memory state loaded at start from seed.json beside it; the state is never written back.
+// Usage: wms-server <port> [seed.json]
 using System.Globalization;
 using System.Text;
 using System.Text.Json;
