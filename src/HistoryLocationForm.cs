@@ -22,7 +22,7 @@ namespace control_inventario_ce
 
 		private string operation;
 
-		private List<HistoryLocationItem> audit;
+		private List<HistoryLocationItem> history;
 
 		private bool Loaded;
 
@@ -135,9 +135,9 @@ namespace control_inventario_ce
 			if (this.operation == "loading") {
 
 				try {
-					this.audit = this.service.GetItemHistoryLocation(this.code);
+					this.history = this.service.GetItemHistoryLocation(this.code);
 					
-					if( this.audit.Count == 0)
+					if( this.history.Count == 0)
 					{
 						this.loading.Text = "El articulo no tiene movimentos registrados";
 						this.loading.Visible = true;
@@ -148,7 +148,7 @@ namespace control_inventario_ce
 						return;
 					}
 
-					DataTable table = this.GenerateTable(audit);
+					DataTable table = this.GenerateTable(history);
 
 					DataView view = new DataView(table);
 
