@@ -102,11 +102,11 @@ namespace control_inventario_ce
 		}
 
 
-        public HistoryLocationForm(string _code)
+        public HistoryLocationForm(string code)
 		{
 			this.InitializeComponent();
 			this.service = new Service();
-            this.code = _code;
+            this.code = code;
             
 			this.loading.Visible = true;
 			this.items.Visible = false;
