@@ -171,9 +171,9 @@ namespace control_inventario_ce
                 dt.Columns.Add("DESCRIPCION", typeof(string));
                 dt.Columns.Add("SKU", typeof(string));
                 dt.Columns.Add("L/S", typeof(string));
-                foreach (AlternativeItem a in this.alternatives)
+                foreach (AlternativeItem alternative in this.alternatives)
                 {
-                    dt.Rows.Add(a.ItemCode, a.Name, a.Sku, a.ManageBatch == "Y" || a.ManageSerie == "Y" ? "SI" : "NO");
+                    dt.Rows.Add(alternative.ItemCode, alternative.Name, alternative.Sku, alternative.ManageBatch == "Y" || alternative.ManageSerie == "Y" ? "SI" : "NO");
                 }
                 if (this.productList.TableStyles.Count == 0)
                 {
