@@ -173,10 +173,10 @@ namespace control_inventario_ce
                     return;
                 }
                 this.warehouseCmb.Items.Clear();
-                foreach (Warehouse w in warehouses)
+                foreach (Warehouse warehouse in warehouses)
                 {
-                    this.warehouseCmb.Items.Add(new ComboboxItem { Text = w.code + " " + w.name, Value = w.code });
-                    if (w.code == this.product.warehouse_destination)
+                    this.warehouseCmb.Items.Add(new ComboboxItem { Text = warehouse.code + " " + warehouse.name, Value = warehouse.code });
+                    if (warehouse.code == this.product.warehouse_destination)
                     {
                         this.warehouseCmb.SelectedIndex = this.warehouseCmb.Items.Count - 1;
                     }
