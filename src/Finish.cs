@@ -24,27 +24,27 @@ namespace control_inventario_ce
         {
             timer.Enabled = false;
 
-            var result = service.CurrentDocument();
+            var document = service.CurrentDocument();
             var finish = string.Empty;
             try
             {
-                if (result.type == "picking")
+                if (document.type == "picking")
                 {
-                    finish = service.SendPicking(result, pickingTarget);
+                    finish = service.SendPicking(document, pickingTarget);
                 }
-                else if (result.type == "transferencia")
+                else if (document.type == "transferencia")
                 {
-                    finish = service.SendPickingStockTransfer(result);
+                    finish = service.SendPickingStockTransfer(document);
                 }
-                else if (result.type == "produccion")
+                else if (document.type == "produccion")
                 {
-                    finish = service.SendProduction(result);
+                    finish = service.SendProduction(document);
                 }
-                else if (result.type == "recepcion")
+                else if (document.type == "recepcion")
                 {
                     finish = service.SendMerchandiseEntry();
                 }
-                else if (result.type == "reservacion")
+                else if (document.type == "reservacion")
                 {
                     finish = service.SendMerchandiseEntry();
                 }
@@ -66,13 +66,13 @@ namespace control_inventario_ce
             if (!finish.Contains("ERROR"))
             {
                 this.title.Text = "DOCUMENTO REGISTRADO";
-                if (result.type == "picking")
+                if (document.type == "picking")
                 {
-                    this.loading.Text = "Se ha efectuado el picking con numero: " + result.doc_entry + " correctamente en SAP";
+                    this.loading.Text = "Se ha efectuado el picking con numero: " + document.doc_entry + " correctamente en SAP";
                 }
-                else if (result.type == "recuento")
+                else if (document.type == "recuento")
                 {
-                    this.loading.Text = "Se ha actualizado el recuento de inventario numero: " + result.doc_num + " correctamente en SAP";
+                    this.loading.Text = "Se ha actualizado el recuento de inventario numero: " + document.doc_num + " correctamente en SAP";
                 }
                 else
                 {
