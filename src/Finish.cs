@@ -25,45 +25,45 @@ namespace control_inventario_ce
             timer.Enabled = false;
 
             var document = service.CurrentDocument();
-            var finish = string.Empty;
+            var response = string.Empty;
             try
             {
                 if (document.type == "picking")
                 {
-                    finish = service.SendPicking(document, pickingTarget);
+                    response = service.SendPicking(document, pickingTarget);
                 }
                 else if (document.type == "transferencia")
                 {
-                    finish = service.SendPickingStockTransfer(document);
+                    response = service.SendPickingStockTransfer(document);
                 }
                 else if (document.type == "produccion")
                 {
-                    finish = service.SendProduction(document);
+                    response = service.SendProduction(document);
                 }
                 else if (document.type == "recepcion")
                 {
-                    finish = service.SendMerchandiseEntry();
+                    response = service.SendMerchandiseEntry();
                 }
                 else if (document.type == "reservacion")
                 {
-                    finish = service.SendMerchandiseEntry();
+                    response = service.SendMerchandiseEntry();
                 }
                 else
                 {
-                    finish = service.SendDocument();
+                    response = service.SendDocument();
                 }
             }
             catch (WMSConnectionException ex)
             {
                 MessageBox.Show(ex.Message);
-                finish = "ERROR: Fallo el envio del documento, no fue posible hacer el envio";
+                response = "ERROR: Fallo el envio del documento, no fue posible hacer el envio";
             }
             catch (Exception ex)
             {
-                finish = "ERROR: " + ex.Message;
+                response = "ERROR: " + ex.Message;
             }
             
-            if (!finish.Contains("ERROR"))
+            if (!response.Contains("ERROR"))
             {
                 this.title.Text = "DOCUMENTO REGISTRADO";
                 if (document.type == "picking")
@@ -76,7 +76,7 @@ namespace control_inventario_ce
                 }
                 else
                 {
-                    this.loading.Text = "Se han registrado los documento(s) en SAP con numero(s): " + finish;
+                    this.loading.Text = "Se han registrado los documento(s) en SAP con numero(s): " + response;
                 }
 
                 this.description.Text = "";
@@ -89,7 +89,7 @@ namespace control_inventario_ce
             {
                 this.title.Text = "ERROR";
                 this.loading.Text = "Ha fallado el registro del documento en SAP";
-                this.description.Text = finish;
+                this.description.Text = response;
 
                 this.volverBtn.Visible = true;
                 this.reintentarBtn.Visible = true;
