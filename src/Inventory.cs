@@ -110,8 +110,7 @@ namespace control_inventario_ce
         {
             try
             {
-                string GetTargetProduct = (this.targetProduct.SelectedItem as ComboboxItem).Value.ToString();
-                this.target = GetTargetProduct;
+                this.target = (this.targetProduct.SelectedItem as ComboboxItem).Value.ToString();
                 this.leerBtn.Visible = this.target == "FROM";
                 this.locationBtn.Visible = this.target == "FROM";
                 this.bodegaBtn.Visible = this.target == "FROM";
