@@ -347,21 +347,21 @@ namespace control_inventario_ce
             try
             {
                 Product product = null;
-                ProductStock productWarehouse = null;
+                ProductStock productStock = null;
                 if (document.type == "_transferencia_" 
                     || document.type == "transferencia")
                 {
                     product = productsToShow[productList.CurrentRowIndex];
-                    productWarehouse = new ProductStock(product, 
+                    productStock = new ProductStock(product, 
                         target == "FROM" ? product.warehouse_origin 
                         : product.warehouse_destination);
                 }
                 else
                 {
                     product = productsToShow[productList.CurrentRowIndex];
-                    productWarehouse = new ProductStock(product, product.warehouse_destination);
+                    productStock = new ProductStock(product, product.warehouse_destination);
                 }
-                productWarehouse.Show();
+                productStock.Show();
             }
             catch (Exception)
             {
