@@ -132,8 +132,7 @@ namespace control_inventario_ce
 
         private void enviar_Click()
         {
-            List<Product> products_diff = new List<Product>();
-            products_diff = this.service.GetProductsWithDifference(this.document.doc_entry.ToString(), this.document.type);
+            List<Product> products_diff = this.service.GetProductsWithDifference(this.document.doc_entry.ToString(), this.document.type);
             if(products_diff.Count > 0)
             {
                 Send send = new Send(products_diff);
