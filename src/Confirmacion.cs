@@ -325,9 +325,7 @@ namespace control_inventario_ce
             constubicacion.ReadOnly = true;
             dt.Columns.Add(constubicacion);
 
-            List<Product> prods = new List<Product>();
-            prods = products;
-            foreach (Product prod in prods)
+            foreach (Product prod in products)
             {
                 DataRow dr;
                 dr = dt.NewRow();
