@@ -86,11 +86,11 @@ namespace control_inventario_ce
                 }
 
                 // load transient location
-                List<string> transientLocation = this.service.GetTransientLocation();
+                List<string> transientLocations = this.service.GetTransientLocation();
 
                 // save locations
                 this.service.SaveLocationsLocal(allLocations);
-                this.service.SaveTransientLocationsLocal(transientLocation);
+                this.service.SaveTransientLocationsLocal(transientLocations);
 
                 this.service.FinishInitialLoad();
 
