@@ -80,8 +80,7 @@ namespace control_inventario_ce
                     if(warehouse.manage_bin != 0)
                     {
                         // load locations by warehouse
-                        List<StockLocation> locations = this.service.GetLocationsByWarehouse(warehouse.code, null);
-                        allLocations.AddRange(locations);
+                        allLocations.AddRange(this.service.GetLocationsByWarehouse(warehouse.code, null));
                     }
                 }
 
