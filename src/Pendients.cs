@@ -1,4 +1,3 @@
-#define TRACE
 using System;
 using System.Collections.Generic;
 using System.Drawing;
