@@ -412,13 +412,13 @@ namespace control_inventario_ce
                 return;
             }
 
-            Int32 PASO;
+            Int32 parsedQuantity;
 
             try
             {
                
-                PASO = Convert.ToInt32(quantity );
-                this.quantityText.Text = PASO.ToString();
+                parsedQuantity = Convert.ToInt32(quantity );
+                this.quantityText.Text = parsedQuantity.ToString();
             }
             catch (Exception err)
             {
