@@ -139,8 +139,8 @@ namespace control_inventario_ce
                         items[i].location_type = this.LocationType;
                     }
                     WAIT = true;
-                    control_inventario_ce.LocationRecomendation admin = new control_inventario_ce.LocationRecomendation(items, this.recomendationProduct);
-                    admin.Show();
+                    control_inventario_ce.LocationRecomendation recomendation = new control_inventario_ce.LocationRecomendation(items, this.recomendationProduct);
+                    recomendation.Show();
                     return;
                 }
                 if ((this.operation == "read"))
