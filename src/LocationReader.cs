@@ -333,8 +333,8 @@ namespace control_inventario_ce
                             items[i].location_type = this.LocationType;
                         }
                         WAIT = true;
-                        control_inventario_ce.LocationSelection locationStock = new control_inventario_ce.LocationSelection(items, locationWarehouse, LocationCode, this.Reset);
-                        locationStock.Show();
+                        control_inventario_ce.LocationSelection locationSelection = new control_inventario_ce.LocationSelection(items, locationWarehouse, LocationCode, this.Reset);
+                        locationSelection.Show();
                     }
                     else
                     {
@@ -342,8 +342,8 @@ namespace control_inventario_ce
                                         || (p.location_type == this.LocationType)) 
                                         && (p.warehouse_destination == locationWarehouse))).ToList();
                         WAIT = true;
-                        control_inventario_ce.LocationSelection locationStock = new control_inventario_ce.LocationSelection(items, locationWarehouse, LocationCode, this.Reset);
-                        locationStock.Show();
+                        control_inventario_ce.LocationSelection locationSelection = new control_inventario_ce.LocationSelection(items, locationWarehouse, LocationCode, this.Reset);
+                        locationSelection.Show();
                     }
                 }
                 else
