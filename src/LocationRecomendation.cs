@@ -199,8 +199,8 @@ namespace control_inventario_ce
 
 		private void LoadPanels()
 		{
-			int num = 0;
-			int num2 = 32;
+			int panelIndex = 0;
+			int top = 32;
 			List<string> list = new List<string>();
 			foreach (Recomendation itemsRecomendation in itemsRecomendations)
 			{
@@ -213,8 +213,8 @@ namespace control_inventario_ce
 				Panel headerPanel = new Panel();
 				headerPanel.BackColor = Color.LightGray;
 				headerPanel.Anchor = AnchorStyles.Left | AnchorStyles.Right;
-				headerPanel.Location = new Point(3, num2);
-				headerPanel.Name = "panel" + num;
+				headerPanel.Location = new Point(3, top);
+				headerPanel.Name = "panel" + panelIndex;
 				headerPanel.Size = new Size(Size.Width - 6, 22);
 				Label headerLabel = new Label();
 				headerLabel.Location = new Point(3, 0);
@@ -225,20 +225,20 @@ namespace control_inventario_ce
 				headerLabel.TabIndex = 10;
 				headerPanel.Controls.Add(headerLabel);
 				container.Controls.Add(headerPanel);
-				num2 += 25;
+				top += 25;
 				foreach (Recomendation recomendation in list2)
 				{
 					Panel rowPanel = new Panel();
 					rowPanel.BackColor = Color.LightGray;
 					rowPanel.Anchor = AnchorStyles.Left | AnchorStyles.Right;
-					rowPanel.Location = new Point(3, num2);
-					rowPanel.Name = "panel" + num;
+					rowPanel.Location = new Point(3, top);
+					rowPanel.Name = "panel" + panelIndex;
 					rowPanel.Size = new Size(Size.Width - 6, 22);
 					CheckBox check = new CheckBox();
 					check.CheckStateChanged += check_CheckStateChanged;
 					check.Location = new Point(3, 0);
 					check.Anchor = AnchorStyles.Left;
-					check.Name = "check" + num;
+					check.Name = "check" + panelIndex;
 					check.Size = new Size(190, 22);
 					check.TabIndex = 0;
 					check.Text = recomendation.location;
@@ -246,7 +246,7 @@ namespace control_inventario_ce
 					Label available = new Label();
 					available.Location = new Point(195, 0);
 					available.Anchor = AnchorStyles.Left | AnchorStyles.Right;
-					available.Name = "available" + num;
+					available.Name = "available" + panelIndex;
 					available.Text = recomendation.stock;
 					available.Size = new Size(23, 22);
 					available.Font = new Font("Tahoma", 6f, FontStyle.Regular);
@@ -254,8 +254,8 @@ namespace control_inventario_ce
 					rowPanel.Controls.Add(check);
 					rowPanel.Controls.Add(available);
 					container.Controls.Add(rowPanel);
-					num2 += 25;
-					num++;
+					top += 25;
+					panelIndex++;
 				}
 			}
 			container.BringToFront();
