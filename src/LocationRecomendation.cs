@@ -201,15 +201,15 @@ namespace control_inventario_ce
 		{
 			int panelIndex = 0;
 			int top = 32;
-			List<string> list = new List<string>();
+			List<string> itemcodes = new List<string>();
 			foreach (Recomendation itemsRecomendation in itemsRecomendations)
 			{
-				list.Add(itemsRecomendation.itemcode);
+				itemcodes.Add(itemsRecomendation.itemcode);
 			}
-			list = list.Distinct().ToList();
-			foreach (string refProductItemcode in list)
+			itemcodes = itemcodes.Distinct().ToList();
+			foreach (string refProductItemcode in itemcodes)
 			{
-				List<Recomendation> list2 = itemsRecomendations.Where((Recomendation x) => x.itemcode == refProductItemcode).ToList();
+				List<Recomendation> recomendationsOfItem = itemsRecomendations.Where((Recomendation x) => x.itemcode == refProductItemcode).ToList();
 				Panel headerPanel = new Panel();
 				headerPanel.BackColor = Color.LightGray;
 				headerPanel.Anchor = AnchorStyles.Left | AnchorStyles.Right;
@@ -226,7 +226,7 @@ namespace control_inventario_ce
 				headerPanel.Controls.Add(headerLabel);
 				container.Controls.Add(headerPanel);
 				top += 25;
-				foreach (Recomendation recomendation in list2)
+				foreach (Recomendation recomendation in recomendationsOfItem)
 				{
 					Panel rowPanel = new Panel();
 					rowPanel.BackColor = Color.LightGray;
