@@ -266,14 +266,14 @@ namespace control_inventario_ce
 			try
 			{
 				CheckBox checkBox = sender as CheckBox;
-				int num = Convert.ToInt32(checkBox.Name.Replace("check", ""));
+				int index = Convert.ToInt32(checkBox.Name.Replace("check", ""));
 				if (checkBox.Checked)
 				{
-					selected.Add(num, 1);
+					selected.Add(index, 1);
 				}
 				else
 				{
-					selected.Remove(num);
+					selected.Remove(index);
 				}
 			}
 			catch (Exception ex)
