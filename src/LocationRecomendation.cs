@@ -140,17 +140,17 @@ namespace control_inventario_ce
 					return;
 				}
 				Dictionary<int, int>.KeyCollection keys = selected.Keys;
-				Dictionary<string, List<string>> dictionary = new Dictionary<string, List<string>>();
+				Dictionary<string, List<string>> locationsByItemcode = new Dictionary<string, List<string>>();
 				for (int i = 0; i < itemsRecomendations.Count; i++)
 				{
 					if (keys.Contains(i))
 					{
 						Recomendation rec = itemsRecomendations[i];
-						if (!dictionary.ContainsKey(rec.itemcode))
+						if (!locationsByItemcode.ContainsKey(rec.itemcode))
 						{
-							dictionary[rec.itemcode] = new List<string>();
+							locationsByItemcode[rec.itemcode] = new List<string>();
 						}
-						if (dictionary[rec.itemcode].Count > 0)
+						if (locationsByItemcode[rec.itemcode].Count > 0)
 						{
 							operation = "message";
 							loading.Visible = true;
@@ -162,18 +162,18 @@ namespace control_inventario_ce
 							timer.Enabled = true;
 							return;
 						}
-						dictionary[rec.itemcode].Add(rec.location);
+						locationsByItemcode[rec.itemcode].Add(rec.location);
 					}
 				}
 				List<Product> list = new List<Product>();
 				foreach (Product product in workProducts)
 				{
-					if (!dictionary.ContainsKey(product.itemcode))
+					if (!locationsByItemcode.ContainsKey(product.itemcode))
 					{
 						list.Add(product);
 						continue;
 					}
-					string text = dictionary[product.itemcode].First();
+					string text = locationsByItemcode[product.itemcode].First();
 					product.location_quantity = ((product.manage_batch == 0 && product.manage_serie == 0) ? product.stock_read : product.batch_serie_quantity);
 					product.location = text;
 					string warehouse_destination = text.Split('-')[0];
