@@ -173,10 +173,10 @@ namespace control_inventario_ce
 						list.Add(product);
 						continue;
 					}
-					string text = locationsByItemcode[product.itemcode].First();
+					string location = locationsByItemcode[product.itemcode].First();
 					product.location_quantity = ((product.manage_batch == 0 && product.manage_serie == 0) ? product.stock_read : product.batch_serie_quantity);
-					product.location = text;
-					string warehouse_destination = text.Split('-')[0];
+					product.location = location;
+					string warehouse_destination = location.Split('-')[0];
 					product.warehouse_destination = warehouse_destination;
 					list.Add(product);
 				}
