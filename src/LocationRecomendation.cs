@@ -176,8 +176,7 @@ namespace control_inventario_ce
 					string location = locationsByItemcode[product.itemcode].First();
 					product.location_quantity = ((product.manage_batch == 0 && product.manage_serie == 0) ? product.stock_read : product.batch_serie_quantity);
 					product.location = location;
-					string warehouse_destination = location.Split('-')[0];
-					product.warehouse_destination = warehouse_destination;
+					product.warehouse_destination = location.Split('-')[0];
 					list.Add(product);
 				}
 				products.AddRange(list);
