@@ -219,12 +219,12 @@ namespace control_inventario_ce {
             int verticalDesp = 32;
 
             foreach (Product p in workProducts) {
-                Panel pane1 = new Panel();
-                pane1.BackColor = Color.LightGray;
-                pane1.Anchor = ((AnchorStyles.Left | AnchorStyles.Right));
-                pane1.Location = new Point((3), verticalDesp);
-                pane1.Name = "panel" + count.ToString();
-                pane1.Size = new Size(base.Size.Width - ((3 * 2)), 22);
+                Panel panel = new Panel();
+                panel.BackColor = Color.LightGray;
+                panel.Anchor = ((AnchorStyles.Left | AnchorStyles.Right));
+                panel.Location = new Point((3), verticalDesp);
+                panel.Name = "panel" + count.ToString();
+                panel.Size = new Size(base.Size.Width - ((3 * 2)), 22);
 
                 CheckBox check = new CheckBox();
                 check.CheckStateChanged += new EventHandler(this.check_CheckStateChanged);
@@ -253,13 +253,13 @@ namespace control_inventario_ce {
                 av_cantidad.Size = new Size((23), 22);
                 av_cantidad.TabIndex = 10;
 
-                pane1.Controls.Add(check);
-                pane1.Controls.Add(text);
-                pane1.Controls.Add(av_cantidad);
+                panel.Controls.Add(check);
+                panel.Controls.Add(text);
+                panel.Controls.Add(av_cantidad);
 
                 quantities.Add(count, 0);
 
-                container.Controls.Add(pane1);
+                container.Controls.Add(panel);
 
                 quantities[count] = Convert.ToInt32(text.Text);
 
