@@ -245,17 +245,17 @@ namespace control_inventario_ce {
                 text.TabIndex = 5;
                 text.TextChanged += new EventHandler(this.text_TextChanged);
 
-                Label av_cantidad = new Label();
-                av_cantidad.Location = new Point((105 + 35 + 55), 0);
-                av_cantidad.Anchor = ((AnchorStyles.Left | AnchorStyles.Right));
-                av_cantidad.Name = "available" + count.ToString();
-                av_cantidad.Text = p.manage_batch == 0 && p.manage_serie == 0 ? p.stock_read.ToString() : p.batch_serie_quantity.ToString();
-                av_cantidad.Size = new Size((23), 22);
-                av_cantidad.TabIndex = 10;
+                Label available = new Label();
+                available.Location = new Point((105 + 35 + 55), 0);
+                available.Anchor = ((AnchorStyles.Left | AnchorStyles.Right));
+                available.Name = "available" + count.ToString();
+                available.Text = p.manage_batch == 0 && p.manage_serie == 0 ? p.stock_read.ToString() : p.batch_serie_quantity.ToString();
+                available.Size = new Size((23), 22);
+                available.TabIndex = 10;
 
                 panel.Controls.Add(check);
                 panel.Controls.Add(text);
-                panel.Controls.Add(av_cantidad);
+                panel.Controls.Add(available);
 
                 quantities.Add(count, 0);
 
