@@ -29,13 +29,13 @@ namespace control_inventario_ce {
 
             try {
                 if (_reset) {
-                    List<List<Product>> aux = products.
+                    List<List<Product>> productsByItemcode = products.
                         GroupBy(p => p.itemcode).
                         Select(p => p.ToList()).ToList();
                     products.Clear();
                     this.workProducts = new List<Product>();
 
-                    foreach (List<Product> list in aux) {
+                    foreach (List<Product> list in productsByItemcode) {
                         Dictionary<string, Product> filtered = new Dictionary<string, Product>();
                         foreach (Product p in list) {
                             p.location = null;
