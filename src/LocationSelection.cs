@@ -135,8 +135,7 @@ namespace control_inventario_ce {
                             if (document.type != "_transferencia_") {
                                 p.warehouse_destination = this.Warehouse;
                             } else {
-                                string warehouseLoc = this.LocationCode.Split('-')[0];
-                                p.warehouse_destination = warehouseLoc;
+                                p.warehouse_destination = this.LocationCode.Split('-')[0];
                             }
 
                             if (p.location_quantity <= 0) {
