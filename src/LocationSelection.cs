@@ -166,7 +166,7 @@ namespace control_inventario_ce {
                                 if (p.manage_batch == 0 && p.manage_serie == 0) {
                                     p.batch_serie_number = null;
                                 }
-                                Product n = new Product {
+                                Product remainder = new Product {
                                     id = Guid.NewGuid().ToString(),
                                     batch_serie_expiration = p.batch_serie_expiration,
                                     batch_serie_number = p.batch_serie_number,
@@ -191,12 +191,12 @@ namespace control_inventario_ce {
                                 };
 
                                 if (p.manage_batch == 0 && p.manage_serie == 0) {
-                                    n.stock_read = p.stock_read - p.location_quantity;
+                                    remainder.stock_read = p.stock_read - p.location_quantity;
                                 } else {
-                                    n.batch_serie_quantity = p.batch_serie_quantity - p.location_quantity;
+                                    remainder.batch_serie_quantity = p.batch_serie_quantity - p.location_quantity;
                                 }
 
-                                newProducts.Add(n);
+                                newProducts.Add(remainder);
                             }
 
                             newProducts.Add(p);
