@@ -93,30 +93,30 @@ namespace control_inventario_ce
 
         private void AddStyles(){
             //style for data grid
-            DataGridTableStyle productListStilo = new DataGridTableStyle();
-            productListStilo.MappingName = "Stock";
+            DataGridTableStyle tableStyle = new DataGridTableStyle();
+            tableStyle.MappingName = "Stock";
             DataGridTextBoxColumn Qty = new DataGridTextBoxColumn();
             Qty.MappingName="QTY";
             Qty.HeaderText="QTY";
             Qty.Width=50;
-            productListStilo.GridColumnStyles.Add(Qty);
+            tableStyle.GridColumnStyles.Add(Qty);
             DataGridTextBoxColumn Codigo = new DataGridTextBoxColumn();
             Codigo.MappingName="CODIGO";
             Codigo.HeaderText="CODIGO";
             Codigo.Width=200;
-            productListStilo.GridColumnStyles.Add(Codigo);
+            tableStyle.GridColumnStyles.Add(Codigo);
             DataGridTextBoxColumn Descripcion = new DataGridTextBoxColumn();
             Descripcion.MappingName="DESCRIPCION";
             Descripcion.HeaderText="DESCRIPCION";
             Descripcion.Width=400;
-            productListStilo.GridColumnStyles.Add(Descripcion);
+            tableStyle.GridColumnStyles.Add(Descripcion);
             DataGridTextBoxColumn batch = new DataGridTextBoxColumn();
             batch.MappingName="LOTE/SERIE";
             batch.HeaderText="LOTE/SERIE";
             batch.Width=150;
-            productListStilo.GridColumnStyles.Add(batch);
+            tableStyle.GridColumnStyles.Add(batch);
 
-            this.stockList.TableStyles.Add(productListStilo);
+            this.stockList.TableStyles.Add(tableStyle);
         }
 
         private DataTable GenerateTable()
