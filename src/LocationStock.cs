@@ -10,7 +10,7 @@ namespace control_inventario_ce
     public class LocationStock : System.Windows.Forms.Form
     {
         Service service;
-        string Location;
+        string LocationCode;
         string Warehouse;
         List<BatchSerieNumber> stock;
 
@@ -29,7 +29,7 @@ namespace control_inventario_ce
             InitializeComponent();
             this.service = new Service();
             this.Warehouse = warehouse;
-            this.Location = location;
+            this.LocationCode = location;
             this.loading.Visible=true;
             this.stockList.Visible=false;
             this.timer.Tick +=new EventHandler(timer_Tick);
@@ -42,7 +42,7 @@ namespace control_inventario_ce
             this.timer.Enabled = false;
             try
             {
-                this.stock = service.GetBatchSeriesByLocation(this.Location,this.Warehouse);
+                this.stock = service.GetBatchSeriesByLocation(this.LocationCode,this.Warehouse);
 
                 if (stock.Count > 0)
                 {
