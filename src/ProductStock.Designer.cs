@@ -11,7 +11,7 @@ namespace control_inventario_ce {
         private System.Windows.Forms.Panel panel1;
 
         protected override void Dispose(bool disposing) {
-            if (disposing && ((object)this.components != null)) {
+            if (disposing && (this.components != null)) {
                 this.components.Dispose();
             }
             base.Dispose( disposing );
