@@ -126,8 +126,7 @@ namespace control_inventario_ce
 
 				this.service.SetFolioInformation(this.document.doc_entry.ToString(), type, folio, tasaCambio);
 
-				List<Product> products = new List<Product>();
-				products = this.service.GetProductsWithDifference(this.document.doc_entry.ToString(), this.document.type);
+				List<Product> products = this.service.GetProductsWithDifference(this.document.doc_entry.ToString(), this.document.type);
 				if (products.Count > 0)
 				{
 					Send sendForm = new Send(products);
