@@ -704,20 +704,20 @@ namespace control_inventario_ce
             cWarehouse.ReadOnly = true;
             table.Columns.Add(cWarehouse);
 
-            foreach (var i in product)
+            foreach (var item in product)
             {
-                if (!string.IsNullOrEmpty(i.location) && i.location != "-" && i.location_type == target)
+                if (!string.IsNullOrEmpty(item.location) && item.location != "-" && item.location_type == target)
                 {
                     DataRow row = table.NewRow();
 
                     if (manageBatchOrSerie)
                     {
-                        row["LOTE/SERIE"] = i.batch_serie_number;
+                        row["LOTE/SERIE"] = item.batch_serie_number;
                     }
 
-                    row["QTY"] = i.location_quantity.ToString();
-                    row["UBICACION"] = i.location;
-                    row["BODEGA"] = target == "FROM" ? i.warehouse_origin : i.warehouse_destination;
+                    row["QTY"] = item.location_quantity.ToString();
+                    row["UBICACION"] = item.location;
+                    row["BODEGA"] = target == "FROM" ? item.warehouse_origin : item.warehouse_destination;
                     table.Rows.Add(row);
                 }
 
