@@ -2252,13 +2252,13 @@ namespace control_inventario_ce
         public List<Warehouse> GetWarehousesRemote()
         {
             List<Warehouse> data = new List<Warehouse>();
-            List<RemoteWarehouse> remoteProducts = new List<RemoteWarehouse>();
+            List<RemoteWarehouse> remoteWarehouses = new List<RemoteWarehouse>();
 
             try
             {
                 var remoteJson = this.Request(Service.EndPoint + "/stock/getwarehouses", "GET", null);
                 var response = this.DeserializeResponse<List<RemoteWarehouse>>(remoteJson);
-                remoteProducts = response.DataResponse;
+                remoteWarehouses = response.DataResponse;
             }
             catch (WMSConnectionException)
             {
@@ -2270,18 +2270,18 @@ namespace control_inventario_ce
                 throw new Exception(response.MessageResponse);
             }
             
-            if(remoteProducts.Count == 0)
+            if(remoteWarehouses.Count == 0)
             {
                 return new List<Warehouse>();
             }
 
-            foreach (RemoteWarehouse remoteProduct in remoteProducts)
+            foreach (RemoteWarehouse remoteWarehouse in remoteWarehouses)
             {
-                Warehouse location = new Warehouse();
-                location.code = remoteProduct.Code;
-                location.name = remoteProduct.Name;
-                location.manage_bin = remoteProduct.ManageBin== "Y" ? 1 : 0;
-                data.Add(location);
+                Warehouse warehouse = new Warehouse();
+                warehouse.code = remoteWarehouse.Code;
+                warehouse.name = remoteWarehouse.Name;
+                warehouse.manage_bin = remoteWarehouse.ManageBin== "Y" ? 1 : 0;
+                data.Add(warehouse);
             }
 
             return data;
