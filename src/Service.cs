@@ -2349,13 +2349,13 @@ namespace control_inventario_ce
         public List<BatchSerieNumber> GetBatchSeries(String search, String warehouse, String type)
         {
             List<BatchSerieNumber> data = new List<BatchSerieNumber>();
-            List<RemoteBatchSerie> remoteProducts = new List<RemoteBatchSerie>();
+            List<RemoteBatchSerie> remoteBatchSeries = new List<RemoteBatchSerie>();
 
             try
             {
                 var remoteJson = this.Request(Service.EndPoint + "/stock/getbatchandseries?ItemCode="+search+"&Warehouse="+warehouse+"&BatchOrSerie="+type, "GET", null);
                 var response = this.DeserializeResponse<List<RemoteBatchSerie>>(remoteJson);
-                remoteProducts = response.DataResponse;
+                remoteBatchSeries = response.DataResponse;
             }
             catch (WMSConnectionException)
             {
@@ -2367,20 +2367,20 @@ namespace control_inventario_ce
                 throw new Exception(response.MessageResponse);
             }
             
-            if(remoteProducts.Count == 0)
+            if(remoteBatchSeries.Count == 0)
             {
                 return new List<BatchSerieNumber>();
             }
 
-            foreach (RemoteBatchSerie remoteProduct in remoteProducts)
+            foreach (RemoteBatchSerie remoteBatchSerie in remoteBatchSeries)
             {
                 BatchSerieNumber batchSerie = new BatchSerieNumber();
-                batchSerie.number = remoteProduct.Number;
-                batchSerie.quantity = remoteProduct.Quantity;
-                batchSerie.expiration = remoteProduct.ExpDate;
-                batchSerie.itemcode = remoteProduct.ItemCode;
-                batchSerie.warehouse = remoteProduct.WhsCode;
-                batchSerie.location = remoteProduct.BinCode;
+                batchSerie.number = remoteBatchSerie.Number;
+                batchSerie.quantity = remoteBatchSerie.Quantity;
+                batchSerie.expiration = remoteBatchSerie.ExpDate;
+                batchSerie.itemcode = remoteBatchSerie.ItemCode;
+                batchSerie.warehouse = remoteBatchSerie.WhsCode;
+                batchSerie.location = remoteBatchSerie.BinCode;
                 data.Add(batchSerie);
             }
 
@@ -2390,13 +2390,13 @@ namespace control_inventario_ce
         public List<BatchSerieNumber> GetBatchSeriesByLocation(String location, String warehouse)
         {
             List<BatchSerieNumber> data = new List<BatchSerieNumber>();
-            List<RemoteBatchSerie> remoteProducts = new List<RemoteBatchSerie>();
+            List<RemoteBatchSerie> remoteBatchSeries = new List<RemoteBatchSerie>();
 
             try
             {
                 var remoteJson = this.Request(Service.EndPoint + "/stock/getbatchandseriesbylocation?Warehouse="+warehouse+"&Location="+location, "GET", null);
                 var response = this.DeserializeResponse<List<RemoteBatchSerie>>(remoteJson);
-                remoteProducts = response.DataResponse;
+                remoteBatchSeries = response.DataResponse;
             }
             catch (WMSConnectionException)
             {
@@ -2408,21 +2408,21 @@ namespace control_inventario_ce
                 throw new Exception(response.MessageResponse);
             }
             
-            if(remoteProducts.Count == 0)
+            if(remoteBatchSeries.Count == 0)
             {
                 return new List<BatchSerieNumber>();
             }
 
-            foreach (RemoteBatchSerie remoteProduct in remoteProducts)
+            foreach (RemoteBatchSerie remoteBatchSerie in remoteBatchSeries)
             {
                 BatchSerieNumber batchSerie = new BatchSerieNumber();
-                batchSerie.number = remoteProduct.Number;
-                batchSerie.quantity = remoteProduct.Quantity;
-                batchSerie.expiration = remoteProduct.ExpDate;
-                batchSerie.itemcode = remoteProduct.ItemCode;
-                batchSerie.itemname = remoteProduct.ItemName;
-                batchSerie.warehouse = remoteProduct.WhsCode;
-                batchSerie.location = remoteProduct.BinCode;
+                batchSerie.number = remoteBatchSerie.Number;
+                batchSerie.quantity = remoteBatchSerie.Quantity;
+                batchSerie.expiration = remoteBatchSerie.ExpDate;
+                batchSerie.itemcode = remoteBatchSerie.ItemCode;
+                batchSerie.itemname = remoteBatchSerie.ItemName;
+                batchSerie.warehouse = remoteBatchSerie.WhsCode;
+                batchSerie.location = remoteBatchSerie.BinCode;
                 data.Add(batchSerie);
             }
 
