@@ -2346,14 +2346,14 @@ namespace control_inventario_ce
             this.Storage.RemoveBatchSerieTemp();
         }
 
-        public List<BatchSerieNumber> GetBatchSeries(String search, String warehouse, String type)
+        public List<BatchSerieNumber> GetBatchSeries(String itemcode, String warehouse, String type)
         {
             List<BatchSerieNumber> data = new List<BatchSerieNumber>();
             List<RemoteBatchSerie> remoteBatchSeries = new List<RemoteBatchSerie>();
 
             try
             {
-                var remoteJson = this.Request(Service.EndPoint + "/stock/getbatchandseries?ItemCode="+search+"&Warehouse="+warehouse+"&BatchOrSerie="+type, "GET", null);
+                var remoteJson = this.Request(Service.EndPoint + "/stock/getbatchandseries?ItemCode="+itemcode+"&Warehouse="+warehouse+"&BatchOrSerie="+type, "GET", null);
                 var response = this.DeserializeResponse<List<RemoteBatchSerie>>(remoteJson);
                 remoteBatchSeries = response.DataResponse;
             }
