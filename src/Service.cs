@@ -1304,8 +1304,8 @@ namespace control_inventario_ce
                 {
                     parameters.Additionals = new List<Material>();
                     var productsDictionary = new Dictionary<String, Product>();
-                    var categoryBatchSerieNumbersDictionary = new Dictionary<String, Dictionary<String, BatchSerieNumber>>();
-                    var categoryProductPositionDictionary = new Dictionary<String, Dictionary<String, ProductPosition>>();
+                    var additionalBatchSerieNumbersDictionary = new Dictionary<String, Dictionary<String, BatchSerieNumber>>();
+                    var additionalProductPositionDictionary = new Dictionary<String, Dictionary<String, ProductPosition>>();
                     foreach (Product product in items)
                     {
                         if (!productsDictionary.ContainsKey(product.itemcode))
@@ -1325,14 +1325,14 @@ namespace control_inventario_ce
                                              };
                         }
 
-                        if (!categoryBatchSerieNumbersDictionary.ContainsKey(product.itemcode))
+                        if (!additionalBatchSerieNumbersDictionary.ContainsKey(product.itemcode))
                         {
-                            categoryBatchSerieNumbersDictionary[product.itemcode] = new Dictionary<String, BatchSerieNumber>();
+                            additionalBatchSerieNumbersDictionary[product.itemcode] = new Dictionary<String, BatchSerieNumber>();
                         }
 
-                        if (!categoryProductPositionDictionary.ContainsKey(product.itemcode))
+                        if (!additionalProductPositionDictionary.ContainsKey(product.itemcode))
                         {
-                            categoryProductPositionDictionary[product.itemcode] = new Dictionary<String, ProductPosition>();
+                            additionalProductPositionDictionary[product.itemcode] = new Dictionary<String, ProductPosition>();
                         }
 
                         if(product.location_quantity > 0)
@@ -1348,9 +1348,9 @@ namespace control_inventario_ce
                             productsDictionary[product.itemcode].stock_read += product.stock_read;
                         }
 
-                        if (!categoryBatchSerieNumbersDictionary[product.itemcode].ContainsKey(product.batch_serie_number))
+                        if (!additionalBatchSerieNumbersDictionary[product.itemcode].ContainsKey(product.batch_serie_number))
                         {
-                            categoryBatchSerieNumbersDictionary[product.itemcode][product.batch_serie_number] = new BatchSerieNumber
+                            additionalBatchSerieNumbersDictionary[product.itemcode][product.batch_serie_number] = new BatchSerieNumber
                             {
                                 expiration = product.batch_serie_expiration,
                                 number = product.batch_serie_number,
@@ -1360,20 +1360,20 @@ namespace control_inventario_ce
 
                         if (!String.IsNullOrEmpty(product.location) && product.location != "-" && document.type != "picking")
                         {
-                            categoryBatchSerieNumbersDictionary[product.itemcode][product.batch_serie_number].quantity += product.location_quantity;
+                            additionalBatchSerieNumbersDictionary[product.itemcode][product.batch_serie_number].quantity += product.location_quantity;
                         }
                         else if (!String.IsNullOrEmpty(product.batch_serie_number) && product.batch_serie_number != "-" && document.type != "picking")
                         {
-                            categoryBatchSerieNumbersDictionary[product.itemcode][product.batch_serie_number].quantity += product.batch_serie_quantity;
+                            additionalBatchSerieNumbersDictionary[product.itemcode][product.batch_serie_number].quantity += product.batch_serie_quantity;
                         }
                         else
                         {
-                            categoryBatchSerieNumbersDictionary[product.itemcode][product.batch_serie_number].quantity += product.stock_read;
+                            additionalBatchSerieNumbersDictionary[product.itemcode][product.batch_serie_number].quantity += product.stock_read;
                         }
 
-                        if (!categoryProductPositionDictionary[product.itemcode].ContainsKey(product.location + "___" + (String.IsNullOrEmpty(product.location_type) ? "TO" : product.location_type) + "__" + product.batch_serie_number))
+                        if (!additionalProductPositionDictionary[product.itemcode].ContainsKey(product.location + "___" + (String.IsNullOrEmpty(product.location_type) ? "TO" : product.location_type) + "__" + product.batch_serie_number))
                         {
-                            categoryProductPositionDictionary[product.itemcode][product.location + "___" + (String.IsNullOrEmpty(product.location_type) ? "TO" : product.location_type) + "__" + product.batch_serie_number] = new ProductPosition
+                            additionalProductPositionDictionary[product.itemcode][product.location + "___" + (String.IsNullOrEmpty(product.location_type) ? "TO" : product.location_type) + "__" + product.batch_serie_number] = new ProductPosition
                             {
                                 code = product.location,
                                 quantity = 0,
@@ -1382,14 +1382,14 @@ namespace control_inventario_ce
                             };
                         }
 
-                        categoryProductPositionDictionary[product.itemcode][product.location + "___" + (String.IsNullOrEmpty(product.location_type) ? "TO" : product.location_type) + "__" + product.batch_serie_number].quantity += product.location_quantity;
+                        additionalProductPositionDictionary[product.itemcode][product.location + "___" + (String.IsNullOrEmpty(product.location_type) ? "TO" : product.location_type) + "__" + product.batch_serie_number].quantity += product.location_quantity;
                     }
 
                     foreach (String key in productsDictionary.Keys)
                     {
                         var product = productsDictionary[key];
-                        var batchSerieNumbers = categoryBatchSerieNumbersDictionary[key];
-                        var locations = categoryProductPositionDictionary[key];
+                        var batchSerieNumbers = additionalBatchSerieNumbersDictionary[key];
+                        var locations = additionalProductPositionDictionary[key];
 
                         if (product.stock_read > 0)
                         {
