@@ -719,15 +719,15 @@ namespace control_inventario_ce
 
         public List<InventoryItem> GetItemFromSap(String ItemCode, String Location)
         {
-            String code = "Code="+ItemCode;
+            String query = "Code="+ItemCode;
             RemoteItem remoteProduct = null;
 
             if (!String.IsNullOrEmpty(Location))
             {
-                code = code + "&Location=" + Location;
+                query = query + "&Location=" + Location;
             }
 
-            var remoteJson = this.Request(Service.EndPoint + "/stock/getitem?" + code, "GET", null);
+            var remoteJson = this.Request(Service.EndPoint + "/stock/getitem?" + query, "GET", null);
             var response = this.DeserializeResponse<RemoteItem>(remoteJson);
             remoteProduct = response.DataResponse;
 
