@@ -2289,17 +2289,17 @@ namespace control_inventario_ce
 
         public List<StockLocation> GetLocationsByWarehouse(String warehouse, String itemcode)
         {
-            String parameterItemcode = "Warehouse="+warehouse;
+            String query = "Warehouse="+warehouse;
             if(!String.IsNullOrEmpty(itemcode))
             {
-                parameterItemcode = parameterItemcode + "&ItemCode="+itemcode;
+                query = query + "&ItemCode="+itemcode;
             }
             List<StockLocation> data = new List<StockLocation>();
             List<StockLocationRemote> remoteLocations = new List<StockLocationRemote>();
 
             try
             {
-                var remoteJson = this.Request(Service.EndPoint + "/stock/getwarehouselocations?"+parameterItemcode, "GET", null);
+                var remoteJson = this.Request(Service.EndPoint + "/stock/getwarehouselocations?"+query, "GET", null);
                 var response = this.DeserializeResponse<List<StockLocationRemote>>(remoteJson);
                 remoteLocations = response.DataResponse;
             }
