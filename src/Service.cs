@@ -1958,7 +1958,7 @@ namespace control_inventario_ce
                     }
                 }
 
-                var remoteJson = this.Request(Service.EndPoint + "/documents/unblockdocuments", "POST", JsonConvert.SerializeObject(references));
+                this.Request(Service.EndPoint + "/documents/unblockdocuments", "POST", JsonConvert.SerializeObject(references));
 
                 foreach(RemoteDocumentReference reference in references)
                 {
@@ -2003,12 +2003,12 @@ namespace control_inventario_ce
 
         public void SelectDocuments(List<RemoteDocumentReference> references)
         {
-            var remoteJson = this.Request(Service.EndPoint + "/documents/blockdocuments", "POST", JsonConvert.SerializeObject(references));
+            this.Request(Service.EndPoint + "/documents/blockdocuments", "POST", JsonConvert.SerializeObject(references));
         }
 
         public void PrintProducts(ProductBarcodeLabelParams data)
         {
-            var remoteJson = this.Request(Service.DashboardEndPoint + "/products/barcodelabels/print", "POST", JsonConvert.SerializeObject(data));
+            this.Request(Service.DashboardEndPoint + "/products/barcodelabels/print", "POST", JsonConvert.SerializeObject(data));
         }
 
         public SyncItem GetLastSync()
