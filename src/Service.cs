@@ -1399,7 +1399,7 @@ namespace control_inventario_ce
                             material.Warehouse = product.warehouse_destination;
                             material.LineNum = product.linenum;
                             material.Locations = new List<RemoteLocation>();
-                            foreach (String key2 in locations.Keys.Where((String key3) => key3.Contains("__TO__")).ToList())
+                            foreach (String key2 in locations.Keys.Where(_key => _key.Contains("__TO__")).ToList())
                             {
                                 var location = locations[key2];
                                 material.Locations.Add(new RemoteLocation
