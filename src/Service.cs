@@ -2590,8 +2590,7 @@ namespace control_inventario_ce
                 return products;
             }
 
-            var locations = new List<StockLocationRemote>();
-            locations = this.Storage.InventoryCountOpenLocations(number);
+            var locations = this.Storage.InventoryCountOpenLocations(number);
             if(locations != null && locations.Count > 0 && type == "ciego")
             {
                 return new List<InventoryCountItem>();
