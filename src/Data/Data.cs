@@ -45,9 +45,9 @@ namespace control_inventario_ce.Data
 
         public DocumentItem Output()
         {
-            DocumentItem input = OutputDocument();
+            DocumentItem output = OutputDocument();
 
-            if (input == null)
+            if (output == null)
             {
                 return new DocumentItem()
                 {
@@ -63,14 +63,14 @@ namespace control_inventario_ce.Data
                 };
             }
 
-            return input;
+            return output;
         }
 
         public DocumentItem Transfer()
         {
-            DocumentItem input = TransferDocument();
+            DocumentItem transfer = TransferDocument();
 
-            if (input == null)
+            if (transfer == null)
             {
                 return new DocumentItem()
                 {
@@ -86,7 +86,7 @@ namespace control_inventario_ce.Data
                 };
             }
 
-            return input;
+            return transfer;
         }
 
         private void CreateDatabase()
