@@ -920,7 +920,7 @@ namespace control_inventario_ce.Data
                     this.Command("DELETE FROM document;");
 
                     var sql = $"INSERT INTO document (doc_entry, type, doc_num, cardname, cardcode, date, initial_warehouse, target_warehouse, finish, itemcode, name, sub_type, currency, doc_total) VALUES ({document.doc_entry}, @type, {document.doc_num}, @cardname, @cardcode, @date, @initial_warehouse, @target_warehouse, {document.finish}, @itemcode, @name, @sub_type, @currency, @doc_total);";
-                    var result = this.Command(sql,
+                    return this.Command(sql,
                         TextParameter("@type", document.type),
                         TextParameter("@cardname", document.cardname),
                         TextParameter("@cardcode", document.cardcode),
@@ -932,7 +932,6 @@ namespace control_inventario_ce.Data
                         TextParameter("@sub_type", document.sub_type),
                         TextParameter("@currency", document.currency),
                         TextParameter("@doc_total", document.doc_total));
-                    return result;
                 }
 
                 using (sqlite = new System.Data.SQLite.SQLiteConnection(string.Format("DataSource={0};Version=3;", DbPath)))
@@ -955,7 +954,7 @@ namespace control_inventario_ce.Data
                 if (sqlite != null && sqlite.State == System.Data.ConnectionState.Open)
                 {
                     var sql = $"INSERT INTO documents (doc_entry, type, doc_num, cardname, cardcode, date, initial_warehouse, target_warehouse, finish, itemcode, name, sub_type, currency, doc_total) VALUES ({document.doc_entry}, @type, {document.doc_num}, @cardname, @cardcode, @date, @initial_warehouse, @target_warehouse, {document.finish}, @itemcode, @name, @sub_type, @currency, @doc_total)";
-                    var result = this.Command(sql,
+                    return this.Command(sql,
                         TextParameter("@type", document.type),
                         TextParameter("@cardname", document.cardname),
                         TextParameter("@cardcode", document.cardcode),
@@ -967,7 +966,6 @@ namespace control_inventario_ce.Data
                         TextParameter("@sub_type", document.sub_type),
                         TextParameter("@currency", document.currency),
                         TextParameter("@doc_total", document.doc_total));
-                    return result;
                 }
 
                 using (sqlite = new System.Data.SQLite.SQLiteConnection(string.Format("DataSource={0};Version=3;", DbPath)))
@@ -1005,7 +1003,7 @@ namespace control_inventario_ce.Data
                             sub_type = @sub_type,
                             currency = @currency
                         WHERE doc_entry = {document.doc_entry};";
-                    var result = this.Command(sql,
+                    return this.Command(sql,
                         TextParameter("@type", document.type),
                         TextParameter("@cardname", document.cardname),
                         TextParameter("@cardcode", document.cardcode),
@@ -1016,7 +1014,6 @@ namespace control_inventario_ce.Data
                         TextParameter("@name", document.name),
                         TextParameter("@sub_type", document.sub_type),
                         TextParameter("@currency", document.currency));
-                    return result;
                 }
 
                 using (sqlite = new System.Data.SQLite.SQLiteConnection(string.Format("DataSource={0};Version=3;", DbPath)))
@@ -1523,8 +1520,7 @@ namespace control_inventario_ce.Data
                 if (sqlite != null && sqlite.State == System.Data.ConnectionState.Open)
                 {
                     var sql = $"UPDATE products SET stock_read = {stock} WHERE id = @id;";
-                    var result = this.Command(sql, TextParameter("@id", id));
-                    return result;
+                    return this.Command(sql, TextParameter("@id", id));
                 }
 
                 using (sqlite = new System.Data.SQLite.SQLiteConnection(string.Format("DataSource={0};Version=3;", DbPath)))
@@ -1547,8 +1543,7 @@ namespace control_inventario_ce.Data
                 if (sqlite != null && sqlite.State == System.Data.ConnectionState.Open)
                 {
                     var sql = "UPDATE products SET warehouse_destination = @warehouse, location = NULL, location_quantity = 0, location_type = NULL WHERE id = @id;";
-                    var result = this.Command(sql, TextParameter("@warehouse", warehouse), TextParameter("@id", id));
-                    return result;
+                    return this.Command(sql, TextParameter("@warehouse", warehouse), TextParameter("@id", id));
                 }
 
                 using (sqlite = new System.Data.SQLite.SQLiteConnection(string.Format("DataSource={0};Version=3;", DbPath)))
@@ -1571,8 +1566,7 @@ namespace control_inventario_ce.Data
                 if (sqlite != null && sqlite.State == System.Data.ConnectionState.Open)
                 {
                     var sql = $"UPDATE products SET location = @location, location_quantity = {location_quantity} WHERE id = @id;";
-                    var result = this.Command(sql, TextParameter("@location", location), TextParameter("@id", id));
-                    return result;
+                    return this.Command(sql, TextParameter("@location", location), TextParameter("@id", id));
                 }
 
                 using (sqlite = new System.Data.SQLite.SQLiteConnection(string.Format("DataSource={0};Version=3;", DbPath)))
@@ -1793,7 +1787,7 @@ namespace control_inventario_ce.Data
                 if (sqlite != null && sqlite.State == System.Data.ConnectionState.Open)
                 {
                     var sql = $"INSERT INTO products (id, reference_number, itemcode, sku, name, stock_document, stock_read, manage_batch, manage_serie, document_number, document_type, warehouse_origin, warehouse_destination, location, location_type, location_quantity, batch_serie_number, batch_serie_expiration, batch_serie_quantity, linenum, pickentry, swap, is_additional, barcodes, line_total) VALUES (@id, {product.reference_number}, @itemcode, @sku, @name, {product.stock_document}, {product.stock_read}, {product.manage_batch}, {product.manage_serie}, @document_number, @document_type, @warehouse_origin, @warehouse_destination, @location, @location_type, {product.location_quantity}, @batch_serie_number, @batch_serie_expiration, {product.batch_serie_quantity}, {product.linenum}, {product.pickentry}, {product.swap}, {product.is_additional}, @barcodes, @line_total);";
-                    var result = this.Command(sql,
+                    return this.Command(sql,
                         TextParameter("@id", product.id),
                         TextParameter("@itemcode", product.itemcode),
                         TextParameter("@sku", product.sku),
@@ -1808,7 +1802,6 @@ namespace control_inventario_ce.Data
                         TextParameter("@batch_serie_expiration", product.batch_serie_expiration),
                         TextParameter("@barcodes", product.barcodes),
                         TextParameter("@line_total", product.line_total));
-                    return result;
                 }
 
                 using (sqlite = new System.Data.SQLite.SQLiteConnection(string.Format("DataSource={0};Version=3;", DbPath)))
@@ -1830,13 +1823,12 @@ namespace control_inventario_ce.Data
             {
                 if (sqlite != null && sqlite.State == System.Data.ConnectionState.Open)
                 {
-                    var result = this.Command($"INSERT INTO inventory (itemcode, sku, name, stock, warehouse, manage_batch, manage_serie, locations) VALUES (@itemcode, @sku, @name, {product.stock}, @warehouse, {product.manage_batch}, {product.manage_serie}, @locations);",
+                    return this.Command($"INSERT INTO inventory (itemcode, sku, name, stock, warehouse, manage_batch, manage_serie, locations) VALUES (@itemcode, @sku, @name, {product.stock}, @warehouse, {product.manage_batch}, {product.manage_serie}, @locations);",
                         TextParameter("@itemcode", product.itemcode),
                         TextParameter("@sku", product.sku),
                         TextParameter("@name", product.name),
                         TextParameter("@warehouse", product.warehouse),
                         TextParameter("@locations", product.locations));
-                    return result;
                 }
 
                 using (sqlite = new System.Data.SQLite.SQLiteConnection(string.Format("DataSource={0};Version=3;", DbPath)))
@@ -2294,7 +2286,7 @@ namespace control_inventario_ce.Data
             {
                 if (sqlite != null && sqlite.State == System.Data.ConnectionState.Open)
                 {
-                    var result = this.Command($"INSERT INTO inventory_count (document_number, itemcode, sku, name, quantity, stock, warehouse, location, batchs, linenum, manage_batch, manage_serie) VALUES (@document_number, @itemcode, @sku, @name, {item.quantity}, {item.stock}, @warehouse, @location, @batchs, {item.linenum}, {item.manage_batch}, {item.manage_serie});",
+                    return this.Command($"INSERT INTO inventory_count (document_number, itemcode, sku, name, quantity, stock, warehouse, location, batchs, linenum, manage_batch, manage_serie) VALUES (@document_number, @itemcode, @sku, @name, {item.quantity}, {item.stock}, @warehouse, @location, @batchs, {item.linenum}, {item.manage_batch}, {item.manage_serie});",
                         TextParameter("@document_number", item.document_number),
                         TextParameter("@itemcode", item.itemcode),
                         TextParameter("@sku", item.sku),
@@ -2302,7 +2294,6 @@ namespace control_inventario_ce.Data
                         TextParameter("@warehouse", item.warehouse),
                         TextParameter("@location", item.location),
                         TextParameter("@batchs", item.batchs));
-                    return result;
                 }
 
                 using (sqlite = new System.Data.SQLite.SQLiteConnection(string.Format("DataSource={0};Version=3;", DbPath)))
@@ -2325,13 +2316,12 @@ namespace control_inventario_ce.Data
                 if (sqlite != null && sqlite.State == System.Data.ConnectionState.Open)
                 {
                     var sql = $"UPDATE inventory_count SET stock = {item.stock}, quantity = {item.quantity}, batchs = @batchs WHERE itemcode = @itemcode AND warehouse = @warehouse AND location = @location AND document_number = @document_number;";
-                    var result = this.Command(sql,
+                    return this.Command(sql,
                         TextParameter("@batchs", item.batchs),
                         TextParameter("@itemcode", item.itemcode),
                         TextParameter("@warehouse", item.warehouse),
                         TextParameter("@location", item.location),
                         TextParameter("@document_number", item.document_number));
-                    return result;
                 }
 
                 using (sqlite = new System.Data.SQLite.SQLiteConnection(string.Format("DataSource={0};Version=3;", DbPath)))
@@ -2354,12 +2344,11 @@ namespace control_inventario_ce.Data
                 if (sqlite != null && sqlite.State == System.Data.ConnectionState.Open)
                 {
                     var sql = "DELETE FROM inventory_count WHERE itemcode = @itemcode AND warehouse = @warehouse AND location = @location AND document_number = @document_number;";
-                    var result = this.Command(sql,
+                    return this.Command(sql,
                         TextParameter("@itemcode", item.itemcode),
                         TextParameter("@warehouse", item.warehouse),
                         TextParameter("@location", item.location),
                         TextParameter("@document_number", item.document_number));
-                    return result;
                 }
 
                 using (sqlite = new System.Data.SQLite.SQLiteConnection(string.Format("DataSource={0};Version=3;", DbPath)))
