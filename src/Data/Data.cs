@@ -1363,9 +1363,8 @@ namespace control_inventario_ce.Data
             {
                 if (sqlite != null && sqlite.State == System.Data.ConnectionState.Open)
                 {
-                    SQLiteCommand cmd = null;
                     string sql = "SELECT itemcode FROM products WHERE itemcode = @itemcode AND document_number = @doc_number AND document_type = @type;";
-                    cmd = new System.Data.SQLite.SQLiteCommand(sql, sqlite);
+                    var cmd = new System.Data.SQLite.SQLiteCommand(sql, sqlite);
                     cmd.Parameters.Add(TextParameter("@itemcode", itemcode));
                     cmd.Parameters.Add(TextParameter("@doc_number", doc_number));
                     cmd.Parameters.Add(TextParameter("@type", type));
@@ -1401,9 +1400,8 @@ namespace control_inventario_ce.Data
             {
                 if (sqlite != null && sqlite.State == System.Data.ConnectionState.Open)
                 {
-                    SQLiteCommand cmd = null;
                     string sql = "SELECT itemcode FROM products WHERE id = @id;";
-                    cmd = new System.Data.SQLite.SQLiteCommand(sql, sqlite);
+                    var cmd = new System.Data.SQLite.SQLiteCommand(sql, sqlite);
                     cmd.Parameters.Add(TextParameter("@id", id));
 
                     var reader = cmd.ExecuteReader();
