@@ -1937,7 +1937,7 @@ namespace control_inventario_ce.Data
 
                     if (reader.HasRows)
                     {
-                        Dictionary<string, Product> Products = new Dictionary<string, Product>();
+                        Dictionary<string, Product> productsByLine = new Dictionary<string, Product>();
 
                         while (reader.Read())
                         {
@@ -1948,7 +1948,7 @@ namespace control_inventario_ce.Data
                             int stock_document = reader.GetInt32(2);
                             int stock_read = reader.GetInt32(3);
 
-                            if (!Products.ContainsKey(linenum))
+                            if (!productsByLine.ContainsKey(linenum))
                             {
                                 var prod = new Product
                                 {
@@ -1963,18 +1963,18 @@ namespace control_inventario_ce.Data
                                     location_quantity = 0
                                 };
 
-                                Products.Add(linenum, prod);
+                                productsByLine.Add(linenum, prod);
                             }
 
-                            if (Products[linenum].stock_document < stock_document)
+                            if (productsByLine[linenum].stock_document < stock_document)
                             {
-                                Products[linenum].stock_document = stock_document;
+                                productsByLine[linenum].stock_document = stock_document;
                             }
 
-                            Products[linenum].stock_read += stock_read;
+                            productsByLine[linenum].stock_read += stock_read;
                         }
 
-                        var listProd = Products.Values.ToList();
+                        var listProd = productsByLine.Values.ToList();
 
                         listProd = listProd.Where(i => i.stock_document != (type == "transferencia" ? i.stock_read / 2 : i.stock_read)).ToList();
 
