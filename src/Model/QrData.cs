@@ -17,22 +17,22 @@ namespace control_inventario_ce.Data
 
             QrData data = new QrData();
 
-            int i = Text.IndexOf("CODIGO_SAP:") + 11;
-            int p = Text.IndexOf("LOTE:", i);
-            data.ItemCode = Text.Substring(i, p - i);
+            int start = Text.IndexOf("CODIGO_SAP:") + 11;
+            int end = Text.IndexOf("LOTE:", start);
+            data.ItemCode = Text.Substring(start, end - start);
 
-            i = Text.IndexOf("LOTE:") + 5;
-            p = Text.IndexOf("SERIE:", i);
-            data.Batch = Text.Substring(i, p - i);
+            start = Text.IndexOf("LOTE:") + 5;
+            end = Text.IndexOf("SERIE:", start);
+            data.Batch = Text.Substring(start, end - start);
 
-            i = Text.IndexOf("SERIE:") + 6;
-            p = Text.IndexOf("FECHA_DE_VENCIMIENTO:",i);
-            data.Serie = Text.Substring(i, p - i);
+            start = Text.IndexOf("SERIE:") + 6;
+            end = Text.IndexOf("FECHA_DE_VENCIMIENTO:",start);
+            data.Serie = Text.Substring(start, end - start);
 
 
-            i = Text.IndexOf("FECHA_DE_VENCIMIENTO:") + 21;
-            p = Text.IndexOf("CONSUMIR_ANTES:", i);
-            data.Expiration = Text.Substring(i, p - i);
+            start = Text.IndexOf("FECHA_DE_VENCIMIENTO:") + 21;
+            end = Text.IndexOf("CONSUMIR_ANTES:", start);
+            data.Expiration = Text.Substring(start, end - start);
 
             return data;
         }
