@@ -156,12 +156,12 @@ namespace control_inventario_ce
             }
             Product item = rows.Count > 0 ? rows[0] : sap;
             bool managed = item.manage_batch == 1 || item.manage_serie == 1;
-            string b = qr == null || !managed ? "" : (item.manage_serie == 1 ? qr.Serie : qr.Batch).TrimEnd(';');
+            string batchSerie = qr == null || !managed ? "" : (item.manage_serie == 1 ? qr.Serie : qr.Batch).TrimEnd(';');
             string exp = qr == null ? "" : qr.Expiration.TrimEnd(';');
             exp = exp.Length >= 10 ? this.service.FormatDateString(exp) : "";
             if (bin)
             {
-                rows = rows.Where(p => p.location == this.location && (type == "picking" || p.location_type == "FROM") && (b == "" || p.batch_serie_number == b)).ToList();
+                rows = rows.Where(p => p.location == this.location && (type == "picking" || p.location_type == "FROM") && (batchSerie == "" || p.batch_serie_number == batchSerie)).ToList();
                 if (rows.Count == 0) return "El producto no corresponde a la ubicacion leida";
             }
             if (bin || type == "picking_ot")
@@ -188,7 +188,7 @@ namespace control_inventario_ce
             }
             if (type == "_transferencia_")
             {
-                row = rows.Find(p => p.location == this.location && (p.batch_serie_number ?? "") == b);
+                row = rows.Find(p => p.location == this.location && (p.batch_serie_number ?? "") == batchSerie);
                 if (row == null)
                 {
                     row = rows.Count > 0 ? this.copy(rows[0]) : sap;
@@ -199,7 +199,7 @@ namespace control_inventario_ce
                     row.location_type = "FROM";
                     row.location_quantity = 0;
                     row.stock_read = 0;
-                    row.batch_serie_number = b;
+                    row.batch_serie_number = batchSerie;
                     row.batch_serie_expiration = exp;
                     row.batch_serie_quantity = 0;
                     row.linenum = 0;
@@ -208,15 +208,15 @@ namespace control_inventario_ce
                     this.products.Add(row);
                 }
                 // Leido por codigo de barras: los lotes/series y su ubicacion se eligen en Lote, que agrega su destino
-                bool lote = managed && b == "";
+                bool lote = managed && batchSerie == "";
                 if (!lote) row.location_quantity += q;
                 row.stock_read = lote ? row.stock_read + q : row.location_quantity;
-                if (b != "") row.batch_serie_quantity += q;
+                if (batchSerie != "") row.batch_serie_quantity += q;
                 this.service.UpdateProduct(row);
                 if (lote) return this.done(row, q);
                 Product to = this.copy(row);
-                to.stock_read = this.products.Where(p => p.location_type == "FROM" && p.itemcode == row.itemcode && (p.batch_serie_number ?? "") == b && p.linenum == row.linenum).Sum(p => p.location_quantity);
-                to.batch_serie_quantity = b == "" ? 0 : to.stock_read;
+                to.stock_read = this.products.Where(p => p.location_type == "FROM" && p.itemcode == row.itemcode && (p.batch_serie_number ?? "") == batchSerie && p.linenum == row.linenum).Sum(p => p.location_quantity);
+                to.batch_serie_quantity = batchSerie == "" ? 0 : to.stock_read;
                 this.service.UpdateSameProductDestination(to);
                 return this.done(row, q);
             }
@@ -255,9 +255,9 @@ namespace control_inventario_ce
             // BatchsSeries y SendProduction leen el total de la linea del stock_read de cualquier fila
             int total = line[0].stock_read + q;
             row = line[0];
-            if (b != "")
+            if (batchSerie != "")
             {
-                row = line.Find(p => p.batch_serie_number == b && this.noBin(p));
+                row = line.Find(p => p.batch_serie_number == batchSerie && this.noBin(p));
                 if (row != null)
                 {
                     row.batch_serie_quantity += q;
@@ -271,7 +271,7 @@ namespace control_inventario_ce
                         this.products.Add(row);
                         line.Add(row);
                     }
-                    row.batch_serie_number = b;
+                    row.batch_serie_number = batchSerie;
                     row.batch_serie_expiration = exp;
                     row.batch_serie_quantity = q;
                 }
