@@ -212,16 +212,16 @@ namespace control_inventario_ce
                 this.help.Text = "Debes ingresar la cantidad";
                 return;
             }
-            int n;
+            int quantity;
             try
             {
-                n = Convert.ToInt32(this.quantityTxt.Text.Trim());
+                quantity = Convert.ToInt32(this.quantityTxt.Text.Trim());
             }
             catch (Exception)
             {
-                n = -1;
+                quantity = -1;
             }
-            if (n < 0)
+            if (quantity < 0)
             {
                 this.help.Text = "La cantidad debe ser un numero";
                 return;
@@ -236,8 +236,8 @@ namespace control_inventario_ce
             try
             {
                 InventoryCountItem row = this.current;
-                row.quantity = n;
-                if (this.CurrentType != "selectivo") row.stock = n;
+                row.quantity = quantity;
+                if (this.CurrentType != "selectivo") row.stock = quantity;
                 row.batchs = managed ? this.batchTxt.Text.Trim() : "";
                 if (!this.items.Contains(row))
                 {
