@@ -200,8 +200,8 @@ namespace control_inventario_ce
 
                 if (this.document.itemcode != "--" && !string.IsNullOrEmpty(this.document.itemcode))
                 {
-                    string[] arrayItemcodeS = this.document.itemcode.Split(',');
-                    List<string> Parents = arrayItemcodeS.Select(x => x.Split(':')[0]).Where(x => x != "Todas" && x != "root" && x != "null" && !string.IsNullOrEmpty(x)).ToList();
+                    string[] assignments = this.document.itemcode.Split(',');
+                    List<string> Parents = assignments.Select(x => x.Split(':')[0]).Where(x => x != "Todas" && x != "root" && x != "null" && !string.IsNullOrEmpty(x)).ToList();
 
                     if (!Parents.Any(x => LocationCode.Contains(x)))
                     {
