@@ -156,7 +156,7 @@ namespace control_inventario_ce
                     return;
                 }
 
-                bool ValidateLocation = true;
+                bool locationExists = true;
                 try
                 {
                     if (read)
@@ -170,7 +170,7 @@ namespace control_inventario_ce
                             return;
                         }
 
-                        ValidateLocation = this.service.ValidateLocationLocal(LocationCode);
+                        locationExists = this.service.ValidateLocationLocal(LocationCode);
                     }
                 }
                 catch (WMSConnectionException wmsEx)
@@ -190,7 +190,7 @@ namespace control_inventario_ce
                     return;
                 }
 
-                if (!ValidateLocation)
+                if (!locationExists)
                 {
                     this.help.Text = "La ubicacion no se encuentra registrada en SAP";
                     this.codeTxt.Text = string.Empty;
