@@ -132,34 +132,34 @@ namespace control_inventario_ce
         {
             DataGridTableStyle dataGridTableStyle = new DataGridTableStyle();
             dataGridTableStyle.MappingName = "Locations";
-            DataGridTextBoxColumn col3 = new DataGridTextBoxColumn();
-            col3.MappingName = "Bodega";
-            col3.HeaderText = "Bodega";
-            col3.Width = 100;
-            dataGridTableStyle.GridColumnStyles.Add(col3);
-            DataGridTextBoxColumn col1 = new DataGridTextBoxColumn();
-            col1.MappingName = "Ubicacion";
-            col1.HeaderText = "Ubicacion";
-            col1.Width = 300;
-            dataGridTableStyle.GridColumnStyles.Add(col1);
+            DataGridTextBoxColumn warehouseColumn = new DataGridTextBoxColumn();
+            warehouseColumn.MappingName = "Bodega";
+            warehouseColumn.HeaderText = "Bodega";
+            warehouseColumn.Width = 100;
+            dataGridTableStyle.GridColumnStyles.Add(warehouseColumn);
+            DataGridTextBoxColumn binColumn = new DataGridTextBoxColumn();
+            binColumn.MappingName = "Ubicacion";
+            binColumn.HeaderText = "Ubicacion";
+            binColumn.Width = 300;
+            dataGridTableStyle.GridColumnStyles.Add(binColumn);
             locations.TableStyles.Add(dataGridTableStyle);
         }
 
         private System.Data.DataTable GenerateTable(List<control_inventario_ce.Data.StockLocationRemote> locations)
         {
             DataTable table = new DataTable("Locations");
-            DataColumn col3 = new DataColumn();
-            col3.DataType = System.Type.GetType("System.String");
-            col3.ColumnName = "Bodega";
-            col3.Caption = "Bodega";
-            col3.ReadOnly = true;
-            table.Columns.Add(col3);
-            DataColumn col1 = new DataColumn();
-            col1.DataType = System.Type.GetType("System.String");
-            col1.ColumnName = "Ubicacion";
-            col1.Caption = "Ubicacion";
-            col1.ReadOnly = true;
-            table.Columns.Add(col1);
+            DataColumn warehouseColumn = new DataColumn();
+            warehouseColumn.DataType = System.Type.GetType("System.String");
+            warehouseColumn.ColumnName = "Bodega";
+            warehouseColumn.Caption = "Bodega";
+            warehouseColumn.ReadOnly = true;
+            table.Columns.Add(warehouseColumn);
+            DataColumn binColumn = new DataColumn();
+            binColumn.DataType = System.Type.GetType("System.String");
+            binColumn.ColumnName = "Ubicacion";
+            binColumn.Caption = "Ubicacion";
+            binColumn.ReadOnly = true;
+            table.Columns.Add(binColumn);
             DataRow row;
             foreach (StockLocationRemote location in locations)
             {
