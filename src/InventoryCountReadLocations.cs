@@ -94,12 +94,12 @@ namespace control_inventario_ce
                 service = new Service();
                 document = service.CurrentDocument();
                 items = service.GetInventoryCountLocations(document.doc_entry.ToString());
-                Dictionary<string, StockLocationRemote> uniqueWhs = new Dictionary<string, StockLocationRemote>();
+                Dictionary<string, StockLocationRemote> uniqueLocations = new Dictionary<string, StockLocationRemote>();
                 foreach (StockLocationRemote item in items)
                 {
-                    uniqueWhs[string.IsNullOrEmpty(item.BinCode) ? item.Warehouse : item.BinCode] = item;
+                    uniqueLocations[string.IsNullOrEmpty(item.BinCode) ? item.Warehouse : item.BinCode] = item;
                 }
-                items = uniqueWhs.Values.ToList().OrderBy(x => x.Warehouse).ThenBy(x => x.BinCode).ToList();
+                items = uniqueLocations.Values.ToList().OrderBy(x => x.Warehouse).ThenBy(x => x.BinCode).ToList();
                 DataTable tbl = GenerateTable(items);
                 DataView myDataView = new DataView(tbl);
                 if (!Loaded)
