@@ -116,8 +116,7 @@ namespace control_inventario_ce
                     }
                     loading.Visible = false;
                     //Fill Grid
-                    var data = GenerateTable();
-                    var dt = new DataView(data);
+                    var dt = new DataView(GenerateTable());
                     AddStyles();
                     printersGrid.DataSource = dt;
                 }
