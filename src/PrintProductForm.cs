@@ -116,9 +116,9 @@ namespace control_inventario_ce
                     }
                     loading.Visible = false;
                     //Fill Grid
-                    var dt = new DataView(GenerateTable());
+                    var view = new DataView(GenerateTable());
                     AddStyles();
-                    printersGrid.DataSource = dt;
+                    printersGrid.DataSource = view;
                 }
                 catch (WMSConnectionException ce)
                 {
