@@ -812,80 +812,80 @@ namespace control_inventario_ce
                 columnUbicacion.ReadOnly = true;
                 dataTable.Columns.Add(columnUbicacion);
 
-                var colummField1 = new DataColumn();
-                colummField1.DataType = System.Type.GetType("System.String");
-                colummField1.ColumnName = "CODIGO";
-                colummField1.Caption = "CODIGO";
-                colummField1.ReadOnly = true;
-                dataTable.Columns.Add(colummField1);
+                var columnCodigo = new DataColumn();
+                columnCodigo.DataType = System.Type.GetType("System.String");
+                columnCodigo.ColumnName = "CODIGO";
+                columnCodigo.Caption = "CODIGO";
+                columnCodigo.ReadOnly = true;
+                dataTable.Columns.Add(columnCodigo);
 
-                var colummField12 = new DataColumn();
-                colummField12.DataType = System.Type.GetType("System.String");
-                colummField12.ColumnName = "DESCRIPCION";
-                colummField12.Caption = "DESCRIPCION";
-                colummField12.ReadOnly = true;
-                dataTable.Columns.Add(colummField12);
+                var columnDescripcion = new DataColumn();
+                columnDescripcion.DataType = System.Type.GetType("System.String");
+                columnDescripcion.ColumnName = "DESCRIPCION";
+                columnDescripcion.Caption = "DESCRIPCION";
+                columnDescripcion.ReadOnly = true;
+                dataTable.Columns.Add(columnDescripcion);
 
-                var colummField = new DataColumn();
-                colummField.DataType = System.Type.GetType("System.String");
-                colummField.ColumnName = "DOC";
-                colummField.Caption = "DOC";
-                colummField.ReadOnly = true;
-                dataTable.Columns.Add(colummField);
+                var columnDoc = new DataColumn();
+                columnDoc.DataType = System.Type.GetType("System.String");
+                columnDoc.ColumnName = "DOC";
+                columnDoc.Caption = "DOC";
+                columnDoc.ReadOnly = true;
+                dataTable.Columns.Add(columnDoc);
 
-                var dataColumn = new DataColumn();
-                dataColumn.DataType = System.Type.GetType("System.Int32");
-                dataColumn.ColumnName = "LEIDO";
-                dataColumn.Caption = "LEIDO";
-                dataColumn.ReadOnly = true;
-                dataTable.Columns.Add(dataColumn);
+                var columnLeido = new DataColumn();
+                columnLeido.DataType = System.Type.GetType("System.Int32");
+                columnLeido.ColumnName = "LEIDO";
+                columnLeido.Caption = "LEIDO";
+                columnLeido.ReadOnly = true;
+                dataTable.Columns.Add(columnLeido);
 
-                var dataColumnM = new DataColumn();
-                dataColumnM.DataType = System.Type.GetType("System.String");
-                dataColumnM.ColumnName = "L/S";
-                dataColumnM.Caption = "L/S";
-                dataColumnM.ReadOnly = true;
-                dataTable.Columns.Add(dataColumnM);
+                var columnManaged = new DataColumn();
+                columnManaged.DataType = System.Type.GetType("System.String");
+                columnManaged.ColumnName = "L/S";
+                columnManaged.Caption = "L/S";
+                columnManaged.ReadOnly = true;
+                dataTable.Columns.Add(columnManaged);
 
                 if (document.type == "_transferencia_" || document.type == "transferencia")
                 {
-                    var colummFieldBO = new DataColumn();
-                    colummFieldBO.DataType = System.Type.GetType("System.String");
-                    colummFieldBO.ColumnName = "BODEGA ORI";
-                    colummFieldBO.Caption = "BODEGA ORI";
-                    colummFieldBO.ReadOnly = true;
-                    dataTable.Columns.Add(colummFieldBO);
+                    var columnBodegaOri = new DataColumn();
+                    columnBodegaOri.DataType = System.Type.GetType("System.String");
+                    columnBodegaOri.ColumnName = "BODEGA ORI";
+                    columnBodegaOri.Caption = "BODEGA ORI";
+                    columnBodegaOri.ReadOnly = true;
+                    dataTable.Columns.Add(columnBodegaOri);
 
-                    var colummFieldBD = new DataColumn();
-                    colummFieldBD.DataType = System.Type.GetType("System.String");
-                    colummFieldBD.ColumnName = "BODEGA DEST";
-                    colummFieldBD.Caption = "BODEGA DEST";
-                    colummFieldBD.ReadOnly = true;
-                    dataTable.Columns.Add(colummFieldBD);
+                    var columnBodegaDest = new DataColumn();
+                    columnBodegaDest.DataType = System.Type.GetType("System.String");
+                    columnBodegaDest.ColumnName = "BODEGA DEST";
+                    columnBodegaDest.Caption = "BODEGA DEST";
+                    columnBodegaDest.ReadOnly = true;
+                    dataTable.Columns.Add(columnBodegaDest);
                 }
                 else
                 {
-                    var colummField3 = new DataColumn();
-                    colummField3.DataType = System.Type.GetType("System.String");
-                    colummField3.ColumnName = "BODEGA";
-                    colummField3.Caption = "BODEGA";
-                    colummField3.ReadOnly = true;
-                    dataTable.Columns.Add(colummField3);
+                    var columnBodega = new DataColumn();
+                    columnBodega.DataType = System.Type.GetType("System.String");
+                    columnBodega.ColumnName = "BODEGA";
+                    columnBodega.Caption = "BODEGA";
+                    columnBodega.ReadOnly = true;
+                    dataTable.Columns.Add(columnBodega);
                 }
 
-                var colummField4 = new DataColumn();
-                colummField4.DataType = System.Type.GetType("System.String");
-                colummField4.ColumnName = "LOTE/SERIE";
-                colummField4.Caption = "LOTE/SERIE";
-                colummField4.ReadOnly = true;
-                dataTable.Columns.Add(colummField4);
+                var columnLoteSerie = new DataColumn();
+                columnLoteSerie.DataType = System.Type.GetType("System.String");
+                columnLoteSerie.ColumnName = "LOTE/SERIE";
+                columnLoteSerie.Caption = "LOTE/SERIE";
+                columnLoteSerie.ReadOnly = true;
+                dataTable.Columns.Add(columnLoteSerie);
 
-                var colummField5 = new DataColumn();
-                colummField5.DataType = System.Type.GetType("System.String");
-                colummField5.ColumnName = "EXPIRACION";
-                colummField5.Caption = "EXPIRACION";
-                colummField5.ReadOnly = true;
-                dataTable.Columns.Add(colummField5);
+                var columnExpiracion = new DataColumn();
+                columnExpiracion.DataType = System.Type.GetType("System.String");
+                columnExpiracion.ColumnName = "EXPIRACION";
+                columnExpiracion.Caption = "EXPIRACION";
+                columnExpiracion.ReadOnly = true;
+                dataTable.Columns.Add(columnExpiracion);
 
             }
             else
@@ -897,88 +897,88 @@ namespace control_inventario_ce
                 columnProducto.ReadOnly = true;
                 dataTable.Columns.Add(columnProducto);
 
-                var colummField = new DataColumn();
-                colummField.DataType = System.Type.GetType("System.String");
-                colummField.ColumnName = "DESCRIPCION";
-                colummField.Caption = "DESCRIPCION";
-                colummField.ReadOnly = true;
-                dataTable.Columns.Add(colummField);
+                var columnDescripcion = new DataColumn();
+                columnDescripcion.DataType = System.Type.GetType("System.String");
+                columnDescripcion.ColumnName = "DESCRIPCION";
+                columnDescripcion.Caption = "DESCRIPCION";
+                columnDescripcion.ReadOnly = true;
+                dataTable.Columns.Add(columnDescripcion);
 
-                var colummField2 = new DataColumn();
-                colummField2.DataType = System.Type.GetType("System.String");
-                colummField2.ColumnName = "DOC";
-                colummField2.Caption = "DOC";
-                colummField2.ReadOnly = true;
-                dataTable.Columns.Add(colummField2);
+                var columnDoc = new DataColumn();
+                columnDoc.DataType = System.Type.GetType("System.String");
+                columnDoc.ColumnName = "DOC";
+                columnDoc.Caption = "DOC";
+                columnDoc.ReadOnly = true;
+                dataTable.Columns.Add(columnDoc);
 
-                var dataColumn = new DataColumn();
-                dataColumn.DataType = System.Type.GetType("System.Int32");
-                dataColumn.ColumnName = "LEIDO";
-                dataColumn.Caption = "LEIDO";
-                dataColumn.ReadOnly = true;
-                dataTable.Columns.Add(dataColumn);
+                var columnLeido = new DataColumn();
+                columnLeido.DataType = System.Type.GetType("System.Int32");
+                columnLeido.ColumnName = "LEIDO";
+                columnLeido.Caption = "LEIDO";
+                columnLeido.ReadOnly = true;
+                dataTable.Columns.Add(columnLeido);
 
-                var dataColumnM = new DataColumn();
-                dataColumnM.DataType = System.Type.GetType("System.String");
-                dataColumnM.ColumnName = "L/S";
-                dataColumnM.Caption = "L/S";
-                dataColumnM.ReadOnly = true;
-                dataTable.Columns.Add(dataColumnM);
+                var columnManaged = new DataColumn();
+                columnManaged.DataType = System.Type.GetType("System.String");
+                columnManaged.ColumnName = "L/S";
+                columnManaged.Caption = "L/S";
+                columnManaged.ReadOnly = true;
+                dataTable.Columns.Add(columnManaged);
                 if (document.type == "_transferencia_" || document.type == "transferencia")
                 {
-                    var colummFieldBO = new DataColumn();
-                    colummFieldBO.DataType = System.Type.GetType("System.String");
-                    colummFieldBO.ColumnName = "BODEGA ORI";
-                    colummFieldBO.Caption = "BODEGA ORI";
-                    colummFieldBO.ReadOnly = true;
-                    dataTable.Columns.Add(colummFieldBO);
+                    var columnBodegaOri = new DataColumn();
+                    columnBodegaOri.DataType = System.Type.GetType("System.String");
+                    columnBodegaOri.ColumnName = "BODEGA ORI";
+                    columnBodegaOri.Caption = "BODEGA ORI";
+                    columnBodegaOri.ReadOnly = true;
+                    dataTable.Columns.Add(columnBodegaOri);
 
-                    var colummFieldBD = new DataColumn();
-                    colummFieldBD.DataType = System.Type.GetType("System.String");
-                    colummFieldBD.ColumnName = "BODEGA DEST";
-                    colummFieldBD.Caption = "BODEGA DEST";
-                    colummFieldBD.ReadOnly = true;
-                    dataTable.Columns.Add(colummFieldBD);
+                    var columnBodegaDest = new DataColumn();
+                    columnBodegaDest.DataType = System.Type.GetType("System.String");
+                    columnBodegaDest.ColumnName = "BODEGA DEST";
+                    columnBodegaDest.Caption = "BODEGA DEST";
+                    columnBodegaDest.ReadOnly = true;
+                    dataTable.Columns.Add(columnBodegaDest);
                 }
                 else
                 {
-                    var colummField3 = new DataColumn();
-                    colummField3.DataType = System.Type.GetType("System.String");
-                    colummField3.ColumnName = "BODEGA";
-                    colummField3.Caption = "BODEGA";
-                    colummField3.ReadOnly = true;
-                    dataTable.Columns.Add(colummField3);
+                    var columnBodega = new DataColumn();
+                    columnBodega.DataType = System.Type.GetType("System.String");
+                    columnBodega.ColumnName = "BODEGA";
+                    columnBodega.Caption = "BODEGA";
+                    columnBodega.ReadOnly = true;
+                    dataTable.Columns.Add(columnBodega);
                 }
 
-                var colummField4 = new DataColumn();
-                colummField4.DataType = System.Type.GetType("System.String");
-                colummField4.ColumnName = "LOTE/SERIE";
-                colummField4.Caption = "LOTE/SERIE";
-                colummField4.ReadOnly = true;
-                dataTable.Columns.Add(colummField4);
+                var columnLoteSerie = new DataColumn();
+                columnLoteSerie.DataType = System.Type.GetType("System.String");
+                columnLoteSerie.ColumnName = "LOTE/SERIE";
+                columnLoteSerie.Caption = "LOTE/SERIE";
+                columnLoteSerie.ReadOnly = true;
+                dataTable.Columns.Add(columnLoteSerie);
 
-                var colummField5 = new DataColumn();
-                colummField5.DataType = System.Type.GetType("System.String");
-                colummField5.ColumnName = "EXPIRACION";
-                colummField5.Caption = "EXPIRACION";
-                colummField5.ReadOnly = true;
-                dataTable.Columns.Add(colummField5);
+                var columnExpiracion = new DataColumn();
+                columnExpiracion.DataType = System.Type.GetType("System.String");
+                columnExpiracion.ColumnName = "EXPIRACION";
+                columnExpiracion.Caption = "EXPIRACION";
+                columnExpiracion.ReadOnly = true;
+                dataTable.Columns.Add(columnExpiracion);
 
-                var colummField6 = new DataColumn();
-                colummField6.DataType = System.Type.GetType("System.String");
-                colummField6.ColumnName = "UBICACION";
-                colummField6.Caption = "UBICACION";
-                colummField6.ReadOnly = true;
-                dataTable.Columns.Add(colummField6);
+                var columnUbicacion = new DataColumn();
+                columnUbicacion.DataType = System.Type.GetType("System.String");
+                columnUbicacion.ColumnName = "UBICACION";
+                columnUbicacion.Caption = "UBICACION";
+                columnUbicacion.ReadOnly = true;
+                dataTable.Columns.Add(columnUbicacion);
 
                 if (document.type == "recepcion" || document.type == "reservacion")
                 {
-                    var colummField7 = new DataColumn();
-                    colummField7.DataType = System.Type.GetType("System.String");
-                    colummField7.ColumnName = "TOTAL";
-                    colummField7.Caption = "TOTAL";
-                    colummField7.ReadOnly = true;
-                    dataTable.Columns.Add(colummField7);
+                    var columnTotal = new DataColumn();
+                    columnTotal.DataType = System.Type.GetType("System.String");
+                    columnTotal.ColumnName = "TOTAL";
+                    columnTotal.Caption = "TOTAL";
+                    columnTotal.ReadOnly = true;
+                    dataTable.Columns.Add(columnTotal);
                 }
             }
 
