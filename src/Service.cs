@@ -874,17 +874,17 @@ namespace control_inventario_ce
                         if (product.manage_batch == 1)
                         {
                             detail.BatchNumbers = new List<RemoteBatchNumber>();
-                            foreach (String key2 in batchSerieNumbers.Keys)
+                            foreach (String batchSerieKey in batchSerieNumbers.Keys)
                             {
                                 var remoteBatchNumber = new RemoteBatchNumber
                                 {
-                                    Number = batchSerieNumbers[key2].number,
-                                    Quantity = batchSerieNumbers[key2].quantity
+                                    Number = batchSerieNumbers[batchSerieKey].number,
+                                    Quantity = batchSerieNumbers[batchSerieKey].quantity
                                 };
 
-                                if(!String.IsNullOrEmpty(batchSerieNumbers[key2].expiration) && batchSerieNumbers[key2].expiration != "-")
+                                if(!String.IsNullOrEmpty(batchSerieNumbers[batchSerieKey].expiration) && batchSerieNumbers[batchSerieKey].expiration != "-")
                                 {
-                                    remoteBatchNumber.ExpirationDate = batchSerieNumbers[key2].expiration + "T12:00:00";
+                                    remoteBatchNumber.ExpirationDate = batchSerieNumbers[batchSerieKey].expiration + "T12:00:00";
                                 }
 
                                 detail.BatchNumbers.Add(remoteBatchNumber);
@@ -894,12 +894,12 @@ namespace control_inventario_ce
                         if (product.manage_serie == 1)
                         {
                             detail.SerieNumbers = new List<RemoteSerieNumber>();
-                            foreach (String key3 in batchSerieNumbers.Keys)
+                            foreach (String batchSerieKey in batchSerieNumbers.Keys)
                             {
                                 detail.SerieNumbers.Add(new RemoteSerieNumber
                                 {
-                                    Number = batchSerieNumbers[key3].number,
-                                    Quantity = batchSerieNumbers[key3].quantity
+                                    Number = batchSerieNumbers[batchSerieKey].number,
+                                    Quantity = batchSerieNumbers[batchSerieKey].quantity
                                 });
                             }
                         }
@@ -907,9 +907,9 @@ namespace control_inventario_ce
                         if (productLocationDictionary.ContainsKey(product.pickentry.ToString()))
                         {
                             detail.Locations = new List<RemoteLocation>();
-                            foreach (String key4 in productLocationDictionary[product.pickentry.ToString()].Keys)
+                            foreach (String locationKey in productLocationDictionary[product.pickentry.ToString()].Keys)
                             {
-                                var location = productLocationDictionary[product.pickentry.ToString()][key4];
+                                var location = productLocationDictionary[product.pickentry.ToString()][locationKey];
                                 detail.Locations.Add(new RemoteLocation
                                 {
                                     Code = location.code,
@@ -1066,9 +1066,9 @@ namespace control_inventario_ce
                         if(locations != null) {
                             detail.Locations = new List<RemoteLocation>();
                             detail.FromLocations = new List<RemoteLocation>();
-                            foreach (String key4 in locations.Keys.Where(_key => _key.Contains("__TO__")).ToList())
+                            foreach (String locationKey in locations.Keys.Where(_key => _key.Contains("__TO__")).ToList())
                             {
-                                var location = locations[key4];
+                                var location = locations[locationKey];
                                 detail.Locations.Add(new RemoteLocation
                                 {
                                     Code = location.code,
@@ -1077,9 +1077,9 @@ namespace control_inventario_ce
                                 });
                             } 
 
-                            foreach (String key5 in locations.Keys.Where(_key => _key.Contains("__FROM__")).ToList())
+                            foreach (String locationKey in locations.Keys.Where(_key => _key.Contains("__FROM__")).ToList())
                             {
-                                var location = locations[key5];
+                                var location = locations[locationKey];
                                 detail.FromLocations.Add(new RemoteLocation
                                 {
                                     Code = location.code,
@@ -1092,17 +1092,17 @@ namespace control_inventario_ce
                         if (product.manage_batch == 1 && batchSerieNumbers != null)
                         {
                             detail.BatchNumbers = new List<RemoteBatchNumber>();
-                            foreach (String key2 in batchSerieNumbers.Keys)
+                            foreach (String batchSerieKey in batchSerieNumbers.Keys)
                             {
                                 var remoteBatchNumber = new RemoteBatchNumber
                                 {
-                                    Number = batchSerieNumbers[key2].number,
-                                    Quantity = batchSerieNumbers[key2].quantity
+                                    Number = batchSerieNumbers[batchSerieKey].number,
+                                    Quantity = batchSerieNumbers[batchSerieKey].quantity
                                 };
 
-                                if(!String.IsNullOrEmpty(batchSerieNumbers[key2].expiration) && batchSerieNumbers[key2].expiration != "-")
+                                if(!String.IsNullOrEmpty(batchSerieNumbers[batchSerieKey].expiration) && batchSerieNumbers[batchSerieKey].expiration != "-")
                                 {
-                                    remoteBatchNumber.ExpirationDate = batchSerieNumbers[key2].expiration + "T12:00:00";
+                                    remoteBatchNumber.ExpirationDate = batchSerieNumbers[batchSerieKey].expiration + "T12:00:00";
                                 }
 
                                 detail.BatchNumbers.Add(remoteBatchNumber);
@@ -1112,12 +1112,12 @@ namespace control_inventario_ce
                         if (product.manage_serie == 1 && batchSerieNumbers != null)
                         {
                             detail.SerieNumbers = new List<RemoteSerieNumber>();
-                            foreach (String key3 in batchSerieNumbers.Keys)
+                            foreach (String batchSerieKey in batchSerieNumbers.Keys)
                             {
                                 detail.SerieNumbers.Add(new RemoteSerieNumber
                                 {
-                                    Quantity = batchSerieNumbers[key3].quantity,
-                                    Number = batchSerieNumbers[key3].number
+                                    Quantity = batchSerieNumbers[batchSerieKey].quantity,
+                                    Number = batchSerieNumbers[batchSerieKey].number
                                 });
                             }
                         }
@@ -1399,9 +1399,9 @@ namespace control_inventario_ce
                             material.Warehouse = product.warehouse_destination;
                             material.LineNum = product.linenum;
                             material.Locations = new List<RemoteLocation>();
-                            foreach (String key2 in locations.Keys.Where(_key => _key.Contains("__TO__")).ToList())
+                            foreach (String locationKey in locations.Keys.Where(_key => _key.Contains("__TO__")).ToList())
                             {
-                                var location = locations[key2];
+                                var location = locations[locationKey];
                                 material.Locations.Add(new RemoteLocation
                                 {
                                     Code = location.code,
@@ -1413,17 +1413,17 @@ namespace control_inventario_ce
                             if (product.manage_batch == 1)
                             {
                                 material.Batches = new List<RemoteBatchNumber>();
-                                foreach (String key3 in batchSerieNumbers.Keys)
+                                foreach (String batchSerieKey in batchSerieNumbers.Keys)
                                 {
                                     var remoteBatchNumber = new RemoteBatchNumber
                                     {
-                                        Number = batchSerieNumbers[key3].number,
-                                        Quantity = batchSerieNumbers[key3].quantity
+                                        Number = batchSerieNumbers[batchSerieKey].number,
+                                        Quantity = batchSerieNumbers[batchSerieKey].quantity
                                     };
 
-                                    if(!String.IsNullOrEmpty(batchSerieNumbers[key3].expiration) && batchSerieNumbers[key3].expiration != "-")
+                                    if(!String.IsNullOrEmpty(batchSerieNumbers[batchSerieKey].expiration) && batchSerieNumbers[batchSerieKey].expiration != "-")
                                     {
-                                        remoteBatchNumber.ExpirationDate = batchSerieNumbers[key3].expiration + "T12:00:00";
+                                        remoteBatchNumber.ExpirationDate = batchSerieNumbers[batchSerieKey].expiration + "T12:00:00";
                                     }
 
                                     material.Batches.Add(remoteBatchNumber);
@@ -1433,12 +1433,12 @@ namespace control_inventario_ce
                             if (product.manage_serie == 1)
                             {
                                 material.Series = new List<RemoteSerieNumber>();
-                                foreach(String key3 in batchSerieNumbers.Keys)
+                                foreach(String batchSerieKey in batchSerieNumbers.Keys)
                                 {
                                     material.Series.Add(new RemoteSerieNumber
                                     {
-                                        Number = batchSerieNumbers[key3].number,
-                                        Quantity = batchSerieNumbers[key3].quantity
+                                        Number = batchSerieNumbers[batchSerieKey].number,
+                                        Quantity = batchSerieNumbers[batchSerieKey].quantity
                                     });
                                 }
                             }
@@ -1621,9 +1621,9 @@ namespace control_inventario_ce
                         if (locations != null)
                         {
                             detail.Locations = new List<RemoteLocation>();
-                            foreach (String key2 in locations.Keys.Where(_key => _key.Contains("__TO__")).ToList())
+                            foreach (String locationKey in locations.Keys.Where(_key => _key.Contains("__TO__")).ToList())
                             {
-                                var location = locations[key2];
+                                var location = locations[locationKey];
                                 detail.Locations.Add(new RemoteLocation
                                 {
                                     Code = location.code,
@@ -1635,9 +1635,9 @@ namespace control_inventario_ce
                             if(document.type == "_transferencia_")
                             {
                                 detail.FromLocations = new List<RemoteLocation>();
-                                foreach (String key2 in locations.Keys.Where(_key => _key.Contains("__FROM__")).ToList())
+                                foreach (String locationKey in locations.Keys.Where(_key => _key.Contains("__FROM__")).ToList())
                                 {
-                                    var location = locations[key2];
+                                    var location = locations[locationKey];
                                     detail.FromLocations.Add(new RemoteLocation
                                     {
                                         Code = location.code,
@@ -1651,17 +1651,17 @@ namespace control_inventario_ce
                         if (product.manage_batch == 1 && batchSerieNumbers != null)
                         {
                             detail.BatchNumbers = new List<RemoteBatchNumber>();
-                            foreach (String key2 in batchSerieNumbers.Keys)
+                            foreach (String batchSerieKey in batchSerieNumbers.Keys)
                             {
                                 var remoteBatchNumber = new RemoteBatchNumber
                                 {
-                                    Number = batchSerieNumbers[key2].number,
-                                    Quantity = batchSerieNumbers[key2].quantity
+                                    Number = batchSerieNumbers[batchSerieKey].number,
+                                    Quantity = batchSerieNumbers[batchSerieKey].quantity
                                 };
 
-                                if(!String.IsNullOrEmpty(batchSerieNumbers[key2].expiration) && batchSerieNumbers[key2].expiration != "-")
+                                if(!String.IsNullOrEmpty(batchSerieNumbers[batchSerieKey].expiration) && batchSerieNumbers[batchSerieKey].expiration != "-")
                                 {
-                                    remoteBatchNumber.ExpirationDate = batchSerieNumbers[key2].expiration + "T12:00:00";
+                                    remoteBatchNumber.ExpirationDate = batchSerieNumbers[batchSerieKey].expiration + "T12:00:00";
                                 }
 
                                 detail.BatchNumbers.Add(remoteBatchNumber);
@@ -1671,12 +1671,12 @@ namespace control_inventario_ce
                         if (product.manage_serie == 1 && batchSerieNumbers != null)
                         {
                             detail.SerieNumbers = new List<RemoteSerieNumber>();
-                            foreach (String key2 in batchSerieNumbers.Keys)
+                            foreach (String batchSerieKey in batchSerieNumbers.Keys)
                             {
                                 detail.SerieNumbers.Add(new RemoteSerieNumber
                                 {
-                                    Quantity = batchSerieNumbers[key2].quantity,
-                                    Number = batchSerieNumbers[key2].number
+                                    Quantity = batchSerieNumbers[batchSerieKey].quantity,
+                                    Number = batchSerieNumbers[batchSerieKey].number
                                 });
                             }
                         }
@@ -1852,9 +1852,9 @@ namespace control_inventario_ce
                         detail.IsSwap = product.swap;
 
                         detail.Locations = new List<RemoteLocation>();
-                        foreach (String key2 in locations.Keys.Where(_key => _key.Contains("__TO__")).ToList())
+                        foreach (String locationKey in locations.Keys.Where(_key => _key.Contains("__TO__")).ToList())
                         {
-                            var location = locations[key2];
+                            var location = locations[locationKey];
                             detail.Locations.Add(new RemoteLocation
                             {
                                 Code = location.code,
@@ -1866,17 +1866,17 @@ namespace control_inventario_ce
                         if (product.manage_batch == 1)
                         {
                             detail.BatchNumbers = new List<RemoteBatchNumber>();
-                            foreach (String key2 in batchSerieNumbers.Keys)
+                            foreach (String batchSerieKey in batchSerieNumbers.Keys)
                             {
                                 var remoteBatchNumber = new RemoteBatchNumber
                                 {
-                                    Number = batchSerieNumbers[key2].number,
-                                    Quantity = batchSerieNumbers[key2].quantity
+                                    Number = batchSerieNumbers[batchSerieKey].number,
+                                    Quantity = batchSerieNumbers[batchSerieKey].quantity
                                 };
 
-                                if(!String.IsNullOrEmpty(batchSerieNumbers[key2].expiration) && batchSerieNumbers[key2].expiration != "-")
+                                if(!String.IsNullOrEmpty(batchSerieNumbers[batchSerieKey].expiration) && batchSerieNumbers[batchSerieKey].expiration != "-")
                                 {
-                                    remoteBatchNumber.ExpirationDate = batchSerieNumbers[key2].expiration + "T12:00:00";
+                                    remoteBatchNumber.ExpirationDate = batchSerieNumbers[batchSerieKey].expiration + "T12:00:00";
                                 }
 
                                 detail.BatchNumbers.Add(remoteBatchNumber);
@@ -1886,12 +1886,12 @@ namespace control_inventario_ce
                         if (product.manage_serie == 1)
                         {
                             detail.SerieNumbers = new List<RemoteSerieNumber>();
-                            foreach (String key2 in batchSerieNumbers.Keys)
+                            foreach (String batchSerieKey in batchSerieNumbers.Keys)
                             {
                                 detail.SerieNumbers.Add(new RemoteSerieNumber
                                 {
-                                    Quantity = batchSerieNumbers[key2].quantity,
-                                    Number = batchSerieNumbers[key2].number
+                                    Quantity = batchSerieNumbers[batchSerieKey].quantity,
+                                    Number = batchSerieNumbers[batchSerieKey].number
                                 });
                             }
                         }
