@@ -115,7 +115,7 @@ namespace control_inventario_ce
             this.pickingTransferenciaLabel.Name = "pickingTransferenciaLabel";
             this.pickingTransferenciaLabel.Size = new System.Drawing.Size(61, 24);
             this.pickingTransferenciaLabel.Text = "Picking Transferencia";
-            this.pickingTransferenciaLabel.ParentChanged += new System.EventHandler(this.transferenciaLabel_ParentChanged);
+            this.pickingTransferenciaLabel.ParentChanged += new System.EventHandler(this.pickingTransferenciaLabel_ParentChanged);
             // 
             // pickingTransferenciaBox
             // 
@@ -125,7 +125,7 @@ namespace control_inventario_ce
             this.pickingTransferenciaBox.Name = "pickingTransferenciaBox";
             this.pickingTransferenciaBox.Size = new System.Drawing.Size(32, 32);
             this.pickingTransferenciaBox.SizeMode = System.Windows.Forms.PictureBoxSizeMode.CenterImage;
-            this.pickingTransferenciaBox.Click += new System.EventHandler(this.transferenciaBox_Click);
+            this.pickingTransferenciaBox.Click += new System.EventHandler(this.pickingTransferenciaBox_Click);
             // 
             // panel4
             // 
@@ -451,7 +451,7 @@ namespace control_inventario_ce
             this.transferenciaLabel.Size = new System.Drawing.Size(61, 21);
             this.transferenciaLabel.Text = "Transferencia en Bodega";
             this.transferenciaLabel.TextAlign = System.Drawing.ContentAlignment.TopCenter;
-            this.transferenciaLabel.ParentChanged += new System.EventHandler(this.transferenciaLabel_ParentChanged_1);
+            this.transferenciaLabel.ParentChanged += new System.EventHandler(this.transferenciaLabel_ParentChanged);
             // 
             // transferenciaBox
             // 
@@ -461,7 +461,7 @@ namespace control_inventario_ce
             this.transferenciaBox.Name = "transferenciaBox";
             this.transferenciaBox.Size = new System.Drawing.Size(32, 32);
             this.transferenciaBox.SizeMode = System.Windows.Forms.PictureBoxSizeMode.StretchImage;
-            this.transferenciaBox.Click += new System.EventHandler(this.transferenciaBox_Click_1);
+            this.transferenciaBox.Click += new System.EventHandler(this.transferenciaBox_Click);
             // 
             // panel12
             // 
@@ -1056,12 +1056,12 @@ namespace control_inventario_ce
             this.recepcion_Click();
         }
 
-        private void transferenciaBox_Click(object sender, EventArgs e)
+        private void pickingTransferenciaBox_Click(object sender, EventArgs e)
         {
             this.pickingTransferencia_Click();
         }
 
-        private void transferenciaLabel_ParentChanged(object sender, EventArgs e)
+        private void pickingTransferenciaLabel_ParentChanged(object sender, EventArgs e)
         {
             this.pickingTransferencia_Click();
         }
@@ -1156,12 +1156,12 @@ namespace control_inventario_ce
             this.reservacion_Click();
         }
 
-        private void transferenciaBox_Click_1(object sender, EventArgs e)
+        private void transferenciaBox_Click(object sender, EventArgs e)
         {
             this.transferencia_Click();
         }
 
-        private void transferenciaLabel_ParentChanged_1(object sender, EventArgs e)
+        private void transferenciaLabel_ParentChanged(object sender, EventArgs e)
         {
             this.transferencia_Click();
         }
