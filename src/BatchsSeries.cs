@@ -36,7 +36,7 @@ namespace control_inventario_ce
         private Service service;
         private Data.DocumentItem document;
         private bool Loaded;
-        private List<Data.Product> product;
+        private List<Data.Product> products;
         private bool WAIT;
         private string operation;
         private int productQuantity;
@@ -265,8 +265,8 @@ namespace control_inventario_ce
         }
         private int SumQuantityByProduct()
         {
-            int stock = this.product[0].stock_read;
-            foreach (Product p in this.product)
+            int stock = this.products[0].stock_read;
+            foreach (Product p in this.products)
             {
                 stock -= (string.IsNullOrEmpty(p.location) || p.location == "-" ? p.batch_serie_quantity : p.location_quantity);
             }
@@ -277,9 +277,9 @@ namespace control_inventario_ce
             InitializeComponent();
             this.service = new Service();
             this.document = this.service.CurrentDocument();
-            this.product = currentProduct;
+            this.products = currentProduct;
             this.productQuantity = this.SumQuantityByProduct();
-            this.productItemCode = this.product[0].itemcode;
+            this.productItemCode = this.products[0].itemcode;
             this.productLabel.Text = this.productItemCode + ": " + this.productQuantity.ToString();
             if (this.document.type == "picking")
             {
@@ -389,7 +389,7 @@ namespace control_inventario_ce
                 return;
             }
              
-            this.service.AssignProductBatchSeries(this.product);
+            this.service.AssignProductBatchSeries(this.products);
              
             this.Close();
         }
@@ -436,7 +436,7 @@ namespace control_inventario_ce
                 return;
             }
 
-            Product productBatchSerie = this.product.Find(
+            Product productBatchSerie = this.products.Find(
                 delegate(Product p)
                 {
                     return p.batch_serie_number == number || String.IsNullOrEmpty(p.batch_serie_number);
@@ -444,8 +444,8 @@ namespace control_inventario_ce
             );
             if (productBatchSerie == null)
             {
-                Product pro = this.product[0];
-                this.product.Add(new Product
+                Product pro = this.products[0];
+                this.products.Add(new Product
                 {
                     id = Guid.NewGuid().ToString(),
                     batch_serie_expiration = expiration.ToString("yyyy-MM-dd"),
@@ -472,19 +472,19 @@ namespace control_inventario_ce
             }
             else
             {
-                int index = this.product.FindIndex(delegate(Product p) { return p.id == productBatchSerie.id; });
-                if (String.IsNullOrEmpty(this.product[index].batch_serie_number))
+                int index = this.products.FindIndex(delegate(Product p) { return p.id == productBatchSerie.id; });
+                if (String.IsNullOrEmpty(this.products[index].batch_serie_number))
                 {
-                    this.product[index].batch_serie_quantity = Convert.ToInt32(quantity);
+                    this.products[index].batch_serie_quantity = Convert.ToInt32(quantity);
                 }
                 else
                 {
-                    this.product[index].batch_serie_quantity += Convert.ToInt32(quantity);
+                    this.products[index].batch_serie_quantity += Convert.ToInt32(quantity);
                 }
-                this.product[index].batch_serie_number = number;
-                this.product[index].batch_serie_expiration = expiration.ToString("yyyy-MM-dd");
-                this.product[index].location = null;
-                this.product[index].location_quantity = 0;
+                this.products[index].batch_serie_number = number;
+                this.products[index].batch_serie_expiration = expiration.ToString("yyyy-MM-dd");
+                this.products[index].location = null;
+                this.products[index].location_quantity = 0;
             }
             this.productQuantity -= Convert.ToInt32(quantity);
             this.productLabel.Text = this.productItemCode + ": " + this.productQuantity;
@@ -498,15 +498,15 @@ namespace control_inventario_ce
         {
             try
             {
-                Product selected = this.product[this.itemList.CurrentRowIndex];
+                Product selected = this.products[this.itemList.CurrentRowIndex];
                 this.productQuantity += selected.batch_serie_quantity;
                 this.productLabel.Text = this.productItemCode + ": " + this.productQuantity;
                 List<Product> list = new List<Product>();
-                for (int i = 0; i < this.product.Count; i++)
+                for (int i = 0; i < this.products.Count; i++)
                 {
-                    if (this.product[i].batch_serie_number != selected.batch_serie_number)
+                    if (this.products[i].batch_serie_number != selected.batch_serie_number)
                     {
-                        list.Add(this.product[i]);
+                        list.Add(this.products[i]);
                     }
                 }
                 if (list.Count == 0)
@@ -518,7 +518,7 @@ namespace control_inventario_ce
                     selected.location_quantity = 0;
                     list.Add(selected);
                 }
-                this.product = list;
+                this.products = list;
                 this.RenderTable();
             }
             catch (Exception e) { }
@@ -531,9 +531,9 @@ namespace control_inventario_ce
         {
             try
             {
-                this.numberText.Text = this.product[this.itemList.CurrentRowIndex].batch_serie_number;
-                this.quantityText.Text = this.product[this.itemList.CurrentRowIndex].batch_serie_quantity.ToString();
-                this.expirationDate.Value = DateTime.Parse(this.product[this.itemList.CurrentRowIndex].batch_serie_expiration);
+                this.numberText.Text = this.products[this.itemList.CurrentRowIndex].batch_serie_number;
+                this.quantityText.Text = this.products[this.itemList.CurrentRowIndex].batch_serie_quantity.ToString();
+                this.expirationDate.Value = DateTime.Parse(this.products[this.itemList.CurrentRowIndex].batch_serie_expiration);
             }
             catch (Exception e) { }
         }
@@ -636,7 +636,7 @@ namespace control_inventario_ce
             column.Caption = "BODEGA";
             column.ReadOnly = true;
             itemTable.Columns.Add(column);
-            foreach (Product p in this.product)
+            foreach (Product p in this.products)
             {
                 if (!String.IsNullOrEmpty(p.batch_serie_number) && p.batch_serie_number != "-")
                 {
@@ -663,7 +663,7 @@ namespace control_inventario_ce
 
         private void selectLink_Click(object sender, EventArgs e)
         {
-            BatchSerieSelection bss = new BatchSerieSelection(this.product[0], this.product[0].warehouse_destination, this.productQuantity);
+            BatchSerieSelection bss = new BatchSerieSelection(this.products[0], this.products[0].warehouse_destination, this.productQuantity);
             this.WAIT = true;
             bss.Show();
         }
@@ -680,10 +680,10 @@ namespace control_inventario_ce
                 }
                 foreach (BatchSerieNumber item in batchSeries)
                 {
-                    Product productBatchSerie = this.product.Find(delegate(Product p) { return p.batch_serie_number == item.number || String.IsNullOrEmpty(p.batch_serie_number); });
+                    Product productBatchSerie = this.products.Find(delegate(Product p) { return p.batch_serie_number == item.number || String.IsNullOrEmpty(p.batch_serie_number); });
                     if (productBatchSerie == null)
                     {
-                        Product p = this.product[0];
+                        Product p = this.products[0];
                         Product nuevo = new Product
                         {
                             id = Guid.NewGuid().ToString(),
@@ -713,18 +713,18 @@ namespace control_inventario_ce
                             nuevo.location = item.location;
                             nuevo.location_quantity = item.quantity;
                         }
-                        this.product.Add(nuevo);
+                        this.products.Add(nuevo);
                     }
                     else
                     {
-                        int index = this.product.FindIndex(delegate(Product p) { return p.id == productBatchSerie.id; });
-                        this.product[index].batch_serie_number = item.number;
-                        this.product[index].batch_serie_expiration = item.expiration;
-                        this.product[index].batch_serie_quantity += item.quantity;
+                        int index = this.products.FindIndex(delegate(Product p) { return p.id == productBatchSerie.id; });
+                        this.products[index].batch_serie_number = item.number;
+                        this.products[index].batch_serie_expiration = item.expiration;
+                        this.products[index].batch_serie_quantity += item.quantity;
                         if (!String.IsNullOrEmpty(item.location))
                         {
-                            this.product[index].location = item.location;
-                            this.product[index].location_quantity = item.quantity;
+                            this.products[index].location = item.location;
+                            this.products[index].location_quantity = item.quantity;
                         }
                     }
                     this.productQuantity -= item.quantity;
