@@ -241,7 +241,8 @@ namespace control_inventario_ce
             this.loading = new System.Windows.Forms.Label();
             this.productList = new System.Windows.Forms.DataGrid();
             this.title = new System.Windows.Forms.Label();
-            this.timer = new System.Windows.Forms.Timer();
+            this.components = new System.ComponentModel.Container();
+            this.timer = new System.Windows.Forms.Timer(this.components);
             this.toolbar = new System.Windows.Forms.ToolBar();
             this.volverBtn = new System.Windows.Forms.ToolBarButton();
             this.icons = new System.Windows.Forms.ImageList();

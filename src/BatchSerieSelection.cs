@@ -58,7 +58,8 @@ namespace control_inventario_ce
         private void InitializeComponent()
         {
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(BatchSerieSelection));
-            this.timer = new System.Windows.Forms.Timer();
+            this.components = new System.ComponentModel.Container();
+            this.timer = new System.Windows.Forms.Timer(this.components);
             this.container = new System.Windows.Forms.Panel();
             this.loading = new System.Windows.Forms.Label();
             this.title = new System.Windows.Forms.Label();

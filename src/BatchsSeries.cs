@@ -85,7 +85,8 @@ namespace control_inventario_ce
             this.eliminarBtn = new System.Windows.Forms.ToolBarButton();
             this.copiarBtn = new System.Windows.Forms.ToolBarButton();
             this.icons = new System.Windows.Forms.ImageList();
-            this.timer = new System.Windows.Forms.Timer();
+            this.components = new System.ComponentModel.Container();
+            this.timer = new System.Windows.Forms.Timer(this.components);
             this.panel1.SuspendLayout();
             this.SuspendLayout();
             // 
@@ -431,7 +432,7 @@ namespace control_inventario_ce
             }
 
 
-            if (Convert.ToInt32(quantity) > this.productQuantity)
+            if (parsedQuantity < 0 || Convert.ToInt32(quantity) > this.productQuantity)
             {
                 return;
             }

@@ -66,7 +66,8 @@ namespace control_inventario_ce
 			toolbar = new System.Windows.Forms.ToolBar();
 			volverBtn = new System.Windows.Forms.ToolBarButton();
 			icons = new System.Windows.Forms.ImageList();
-			timer = new System.Windows.Forms.Timer();
+			components = new System.ComponentModel.Container();
+			timer = new System.Windows.Forms.Timer(components);
 			panel1.SuspendLayout();
 			SuspendLayout();
 			panel1.BackColor = Color.White;

@@ -368,7 +368,8 @@ namespace control_inventario_ce
             this.icons = new System.Windows.Forms.ImageList();
             this.productList = new System.Windows.Forms.DataGrid();
             this.loading = new System.Windows.Forms.Label();
-            this.timer = new System.Windows.Forms.Timer();
+            this.components = new System.ComponentModel.Container();
+            this.timer = new System.Windows.Forms.Timer(this.components);
             this.title = new System.Windows.Forms.Label();
             this.ubicacionBtn = new System.Windows.Forms.ToolBarButton();
             this.SuspendLayout();

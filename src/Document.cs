@@ -115,7 +115,7 @@ namespace control_inventario_ce
             this.pickingTransferenciaLabel.Name = "pickingTransferenciaLabel";
             this.pickingTransferenciaLabel.Size = new System.Drawing.Size(61, 24);
             this.pickingTransferenciaLabel.Text = "Picking Transferencia";
-            this.pickingTransferenciaLabel.ParentChanged += new System.EventHandler(this.pickingTransferenciaLabel_ParentChanged);
+            this.pickingTransferenciaLabel.Click += new System.EventHandler(this.pickingTransferenciaLabel_Click);
             // 
             // pickingTransferenciaBox
             // 
@@ -144,7 +144,7 @@ namespace control_inventario_ce
             this.stockLabel.Size = new System.Drawing.Size(61, 20);
             this.stockLabel.Text = "Stock";
             this.stockLabel.TextAlign = System.Drawing.ContentAlignment.TopCenter;
-            this.stockLabel.ParentChanged += new System.EventHandler(this.stockLabel_ParentChanged);
+            this.stockLabel.Click += new System.EventHandler(this.stockLabel_Click);
             // 
             // stockBox
             // 
@@ -173,7 +173,7 @@ namespace control_inventario_ce
             this.pickingLabel.Size = new System.Drawing.Size(61, 20);
             this.pickingLabel.Text = "Picking";
             this.pickingLabel.TextAlign = System.Drawing.ContentAlignment.TopCenter;
-            this.pickingLabel.ParentChanged += new System.EventHandler(this.pickingLabel_ParentChanged);
+            this.pickingLabel.Click += new System.EventHandler(this.pickingLabel_Click);
             // 
             // pickingBox
             // 
@@ -202,7 +202,7 @@ namespace control_inventario_ce
             this.auditoriaLabel.Size = new System.Drawing.Size(61, 20);
             this.auditoriaLabel.Text = "Auditoria";
             this.auditoriaLabel.TextAlign = System.Drawing.ContentAlignment.TopCenter;
-            this.auditoriaLabel.ParentChanged += new System.EventHandler(this.auditoriaLabel_ParentChanged);
+            this.auditoriaLabel.Click += new System.EventHandler(this.auditoriaLabel_Click);
             // 
             // auditoriaBox
             // 
@@ -230,7 +230,7 @@ namespace control_inventario_ce
             this.recepcionLabel.Name = "recepcionLabel";
             this.recepcionLabel.Size = new System.Drawing.Size(61, 32);
             this.recepcionLabel.Text = "Recepcion OC";
-            this.recepcionLabel.ParentChanged += new System.EventHandler(this.recepcionLabel_ParentChanged);
+            this.recepcionLabel.Click += new System.EventHandler(this.recepcionLabel_Click);
             // 
             // recepcionBox
             // 
@@ -307,7 +307,7 @@ namespace control_inventario_ce
             this.label1.Size = new System.Drawing.Size(61, 24);
             this.label1.Text = "Cambiar Password";
             this.label1.TextAlign = System.Drawing.ContentAlignment.TopCenter;
-            this.label1.ParentChanged += new System.EventHandler(this.label1_ParentChanged);
+            this.label1.Click += new System.EventHandler(this.label1_Click);
             // 
             // pictureBox1
             // 
@@ -336,7 +336,7 @@ namespace control_inventario_ce
             this.userLabel.Size = new System.Drawing.Size(61, 24);
             this.userLabel.Text = "Datos Usuario";
             this.userLabel.TextAlign = System.Drawing.ContentAlignment.TopCenter;
-            this.userLabel.ParentChanged += new System.EventHandler(this.userLabel_ParentChanged);
+            this.userLabel.Click += new System.EventHandler(this.userLabel_Click);
             // 
             // userBox
             // 
@@ -365,7 +365,7 @@ namespace control_inventario_ce
             this.printLabel.Size = new System.Drawing.Size(61, 24);
             this.printLabel.Text = "Imprimir Productos";
             this.printLabel.TextAlign = System.Drawing.ContentAlignment.TopCenter;
-            this.printLabel.ParentChanged += new System.EventHandler(this.printLabel_ParentChanged);
+            this.printLabel.Click += new System.EventHandler(this.printLabel_Click);
             // 
             // printBox
             // 
@@ -394,7 +394,7 @@ namespace control_inventario_ce
             this.recuentoLabel.Size = new System.Drawing.Size(61, 20);
             this.recuentoLabel.Text = "Recuento";
             this.recuentoLabel.TextAlign = System.Drawing.ContentAlignment.TopCenter;
-            this.recuentoLabel.ParentChanged += new System.EventHandler(this.recuentoLabel_ParentChanged);
+            this.recuentoLabel.Click += new System.EventHandler(this.recuentoLabel_Click);
             // 
             // recuentoBox
             // 
@@ -422,7 +422,7 @@ namespace control_inventario_ce
             this.reservacionLabel.Name = "reservacionLabel";
             this.reservacionLabel.Size = new System.Drawing.Size(61, 32);
             this.reservacionLabel.Text = "Recepcion Reserva";
-            this.reservacionLabel.ParentChanged += new System.EventHandler(this.reservacionLabel_ParentChanged);
+            this.reservacionLabel.Click += new System.EventHandler(this.reservacionLabel_Click);
             // 
             // reservacionBox
             // 
@@ -451,7 +451,7 @@ namespace control_inventario_ce
             this.transferenciaLabel.Size = new System.Drawing.Size(61, 21);
             this.transferenciaLabel.Text = "Transferencia en Bodega";
             this.transferenciaLabel.TextAlign = System.Drawing.ContentAlignment.TopCenter;
-            this.transferenciaLabel.ParentChanged += new System.EventHandler(this.transferenciaLabel_ParentChanged);
+            this.transferenciaLabel.Click += new System.EventHandler(this.transferenciaLabel_Click);
             // 
             // transferenciaBox
             // 
@@ -480,7 +480,7 @@ namespace control_inventario_ce
             this.pickingOtLabel.Size = new System.Drawing.Size(61, 20);
             this.pickingOtLabel.Text = "Picking OT";
             this.pickingOtLabel.TextAlign = System.Drawing.ContentAlignment.TopCenter;
-            this.pickingOtLabel.ParentChanged += new System.EventHandler(this.pickingOtLabel_ParentChanged);
+            this.pickingOtLabel.Click += new System.EventHandler(this.pickingOtLabel_Click);
             // 
             // pickingOtBox
             // 
@@ -509,7 +509,7 @@ namespace control_inventario_ce
             this.produccionLabel.Size = new System.Drawing.Size(61, 20);
             this.produccionLabel.Text = "Produccion";
             this.produccionLabel.TextAlign = System.Drawing.ContentAlignment.TopCenter;
-            this.produccionLabel.ParentChanged += new System.EventHandler(this.produccionLabel_ParentChanged);
+            this.produccionLabel.Click += new System.EventHandler(this.produccionLabel_Click);
             // 
             // productionBox
             // 
@@ -538,7 +538,7 @@ namespace control_inventario_ce
             this.locationLabel.Size = new System.Drawing.Size(61, 20);
             this.locationLabel.Text = "Stock Ubi.";
             this.locationLabel.TextAlign = System.Drawing.ContentAlignment.TopCenter;
-            this.locationLabel.ParentChanged += new System.EventHandler(this.locationLabel_ParentChanged);
+            this.locationLabel.Click += new System.EventHandler(this.locationLabel_Click);
             // 
             // locationBox
             // 
@@ -567,7 +567,7 @@ namespace control_inventario_ce
             this.historyLabel.Size = new System.Drawing.Size(61, 24);
             this.historyLabel.Text = "Productos Ubicacion";
             this.historyLabel.TextAlign = System.Drawing.ContentAlignment.TopCenter;
-            this.historyLabel.ParentChanged += new System.EventHandler(this.historyLabel_ParentChanged);
+            this.historyLabel.Click += new System.EventHandler(this.historyLabel_Click);
             // 
             // historyBox
             // 
@@ -596,7 +596,7 @@ namespace control_inventario_ce
             this.recuento2Label.Size = new System.Drawing.Size(61, 24);
             this.recuento2Label.Text = "Recuento Selectivo";
             this.recuento2Label.TextAlign = System.Drawing.ContentAlignment.TopCenter;
-            this.recuento2Label.ParentChanged += new System.EventHandler(this.recuento2Label_ParentChanged);
+            this.recuento2Label.Click += new System.EventHandler(this.recuento2Label_Click);
             // 
             // recuento2Box
             // 
@@ -1051,7 +1051,7 @@ namespace control_inventario_ce
             this.recepcion_Click();
         }
 
-        private void recepcionLabel_ParentChanged(object sender, EventArgs e)
+        private void recepcionLabel_Click(object sender, EventArgs e)
         {
             this.recepcion_Click();
         }
@@ -1061,7 +1061,7 @@ namespace control_inventario_ce
             this.pickingTransferencia_Click();
         }
 
-        private void pickingTransferenciaLabel_ParentChanged(object sender, EventArgs e)
+        private void pickingTransferenciaLabel_Click(object sender, EventArgs e)
         {
             this.pickingTransferencia_Click();
         }
@@ -1071,7 +1071,7 @@ namespace control_inventario_ce
             this.stock_Click();
         }
 
-        private void stockLabel_ParentChanged(object sender, EventArgs e)
+        private void stockLabel_Click(object sender, EventArgs e)
         {
             this.stock_Click();
         }
@@ -1081,7 +1081,7 @@ namespace control_inventario_ce
             this.picking_Click();
         }
 
-        private void pickingLabel_ParentChanged(object sender, EventArgs e)
+        private void pickingLabel_Click(object sender, EventArgs e)
         {
             this.picking_Click();
         }
@@ -1091,7 +1091,7 @@ namespace control_inventario_ce
             this.produccion_Click();
         }
 
-        private void produccionLabel_ParentChanged(object sender, EventArgs e)
+        private void produccionLabel_Click(object sender, EventArgs e)
         {
             this.produccion_Click();
         }
@@ -1101,7 +1101,7 @@ namespace control_inventario_ce
             this.entrada_Click();
         }
 
-        private void entradaLabel_ParentChanged(object sender, EventArgs e)
+        private void entradaLabel_Click(object sender, EventArgs e)
         {
             this.entrada_Click();
         }
@@ -1111,7 +1111,7 @@ namespace control_inventario_ce
             this.salida_Click();
         }
 
-        private void salidaLabel_ParentChanged(object sender, EventArgs e)
+        private void salidaLabel_Click(object sender, EventArgs e)
         {
             this.salida_Click();
         }
@@ -1121,7 +1121,7 @@ namespace control_inventario_ce
             this.audit_Click();
         }
 
-        private void auditoriaLabel_ParentChanged(object sender, EventArgs e)
+        private void auditoriaLabel_Click(object sender, EventArgs e)
         {
             this.audit_Click();
         }
@@ -1131,7 +1131,7 @@ namespace control_inventario_ce
             this.config_Click();
         }
 
-        private void configLabel_ParentChanged(object sender, EventArgs e)
+        private void configLabel_Click(object sender, EventArgs e)
         {
             this.config_Click();
         }
@@ -1141,7 +1141,7 @@ namespace control_inventario_ce
             this.pickingOt_Click();
         }
 
-        private void pickingOtLabel_ParentChanged(object sender, EventArgs e)
+        private void pickingOtLabel_Click(object sender, EventArgs e)
         {
             this.pickingOt_Click();
         }
@@ -1151,7 +1151,7 @@ namespace control_inventario_ce
             this.reservacion_Click();
         }
 
-        private void reservacionLabel_ParentChanged(object sender, EventArgs e)
+        private void reservacionLabel_Click(object sender, EventArgs e)
         {
             this.reservacion_Click();
         }
@@ -1161,7 +1161,7 @@ namespace control_inventario_ce
             this.transferencia_Click();
         }
 
-        private void transferenciaLabel_ParentChanged(object sender, EventArgs e)
+        private void transferenciaLabel_Click(object sender, EventArgs e)
         {
             this.transferencia_Click();
         }
@@ -1171,7 +1171,7 @@ namespace control_inventario_ce
             this.recuento_Click();
         }
 
-        private void recuentoLabel_ParentChanged(object sender, EventArgs e)
+        private void recuentoLabel_Click(object sender, EventArgs e)
         {
             this.recuento_Click();
         }
@@ -1182,7 +1182,7 @@ namespace control_inventario_ce
             this.location_Click();
         }
 
-        private void locationLabel_ParentChanged(object sender, EventArgs e)
+        private void locationLabel_Click(object sender, EventArgs e)
         {
             this.location_Click();
         }
@@ -1201,7 +1201,7 @@ namespace control_inventario_ce
             this.print_Click();
         }
 
-        private void printLabel_ParentChanged(object sender, EventArgs e)
+        private void printLabel_Click(object sender, EventArgs e)
         {
             this.print_Click();
         }
@@ -1239,7 +1239,7 @@ namespace control_inventario_ce
             this.history_Click();
         }
 
-        private void historyLabel_ParentChanged(object sender, EventArgs e)
+        private void historyLabel_Click(object sender, EventArgs e)
         {
             this.history_Click();
         }
@@ -1249,7 +1249,7 @@ namespace control_inventario_ce
             this.recuento2_Click();
         }
 
-        private void recuento2Label_ParentChanged(object sender, EventArgs e)
+        private void recuento2Label_Click(object sender, EventArgs e)
         {
             this.recuento2_Click();
         }
@@ -1259,7 +1259,7 @@ namespace control_inventario_ce
             this.user_Click();
         }
 
-        private void userLabel_ParentChanged(object sender, EventArgs e)
+        private void userLabel_Click(object sender, EventArgs e)
         {
             this.user_Click();
         }
@@ -1269,7 +1269,7 @@ namespace control_inventario_ce
             this.password_Click();
         }
 
-        private void label1_ParentChanged(object sender, EventArgs e)
+        private void label1_Click(object sender, EventArgs e)
         {
             this.password_Click();
         }

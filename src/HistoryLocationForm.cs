@@ -41,7 +41,8 @@ namespace control_inventario_ce
             this.toolbar = new System.Windows.Forms.ToolBar();
             this.items = new System.Windows.Forms.DataGrid();
             this.loading = new System.Windows.Forms.Label();
-            this.timer = new System.Windows.Forms.Timer();
+            this.components = new System.ComponentModel.Container();
+            this.timer = new System.Windows.Forms.Timer(this.components);
             this.icons = new System.Windows.Forms.ImageList();
             this.volverBtn = new System.Windows.Forms.ToolBarButton();
             this.SuspendLayout();

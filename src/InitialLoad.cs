@@ -29,7 +29,8 @@ namespace control_inventario_ce
 		private void InitializeComponent()
 		{
             this.loading = new System.Windows.Forms.Label();
-            this.timer = new System.Windows.Forms.Timer();
+            this.components = new System.ComponentModel.Container();
+            this.timer = new System.Windows.Forms.Timer(this.components);
             this.SuspendLayout();
             // 
             // loading

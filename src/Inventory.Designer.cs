@@ -33,7 +33,8 @@ namespace control_inventario_ce
             this.limpiarBtn = new System.Windows.Forms.ToolBarButton();
             this.enviarBtn = new System.Windows.Forms.ToolBarButton();
             this.icons = new System.Windows.Forms.ImageList();
-            this.timer = new System.Windows.Forms.Timer();
+            this.components = new System.ComponentModel.Container();
+            this.timer = new System.Windows.Forms.Timer(this.components);
             this.panel1.SuspendLayout();
             this.SuspendLayout();
             // 

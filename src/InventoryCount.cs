@@ -344,7 +344,8 @@ namespace control_inventario_ce
             this.finalizarBtn = new System.Windows.Forms.ToolBarButton();
             this.ubicacionesBtn = new System.Windows.Forms.ToolBarButton();
             this.icons = new System.Windows.Forms.ImageList();
-            this.timer = new System.Windows.Forms.Timer();
+            this.components = new System.ComponentModel.Container();
+            this.timer = new System.Windows.Forms.Timer(this.components);
             this.eliminarBtn = new System.Windows.Forms.ToolBarButton();
             this.panel1.SuspendLayout();
             this.SuspendLayout();

@@ -147,7 +147,7 @@ namespace control_inventario_ce
                 }
                 else
                 {
-                    LocationCode = this.bins[this.binList.CurrentRowIndex];
+                    LocationCode = this.bins != null && this.binList.CurrentRowIndex >= 0 ? this.bins[this.binList.CurrentRowIndex] : null;
                 }
 
                 if (string.IsNullOrEmpty(LocationCode))
@@ -294,7 +294,8 @@ namespace control_inventario_ce
             this.binList = new System.Windows.Forms.DataGrid();
             this.codeTxt = new System.Windows.Forms.TextBox();
             this.title = new System.Windows.Forms.Label();
-            this.timer = new System.Windows.Forms.Timer();
+            this.components = new System.ComponentModel.Container();
+            this.timer = new System.Windows.Forms.Timer(this.components);
             this.icons2 = new System.Windows.Forms.ImageList();
             this.toolbar2 = new System.Windows.Forms.ToolBar();
             this.volverBtn = new System.Windows.Forms.ToolBarButton();

@@ -293,7 +293,8 @@ namespace control_inventario_ce
 		private void InitializeComponent()
 		{
 			System.ComponentModel.ComponentResourceManager componentResourceManager = new System.ComponentModel.ComponentResourceManager(typeof(LocationRecomendation));
-			timer = new System.Windows.Forms.Timer();
+			components = new System.ComponentModel.Container();
+			timer = new System.Windows.Forms.Timer(components);
 			container = new System.Windows.Forms.Panel();
 			title = new System.Windows.Forms.Label();
 			loading = new System.Windows.Forms.Label();

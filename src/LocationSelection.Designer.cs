@@ -11,7 +11,8 @@ namespace control_inventario_ce {
 
         private void InitializeComponent() {
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(LocationSelection));
-            this.timer = new System.Windows.Forms.Timer();
+            this.components = new System.ComponentModel.Container();
+            this.timer = new System.Windows.Forms.Timer(this.components);
             this.container = new System.Windows.Forms.Panel();
             this.title = new System.Windows.Forms.Label();
             this.label8 = new System.Windows.Forms.Label();

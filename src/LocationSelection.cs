@@ -125,7 +125,8 @@ namespace control_inventario_ce {
                 } else {
                     List<Product> newProducts = new List<Product>();
                     for (int i = 0; i < workProducts.Count; i++) {
-                        Product p = workProducts[i];
+                        // a copy: the caller's rows stay as they were unless every selected row is valid
+                        Product p = Newtonsoft.Json.JsonConvert.DeserializeObject<Product>(Newtonsoft.Json.JsonConvert.SerializeObject(workProducts[i]));
                         if (!selected.ContainsKey(i)) {
                             newProducts.Add(p);
                         } else {

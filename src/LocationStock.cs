@@ -187,7 +187,8 @@ namespace control_inventario_ce
             this.toolbar = new System.Windows.Forms.ToolBar();
             this.volverBtn = new System.Windows.Forms.ToolBarButton();
             this.icons = new System.Windows.Forms.ImageList();
-            this.timer = new System.Windows.Forms.Timer();
+            this.components = new System.ComponentModel.Container();
+            this.timer = new System.Windows.Forms.Timer(this.components);
             this.title = new System.Windows.Forms.Label();
             this.stockList = new System.Windows.Forms.DataGrid();
             this.loading = new System.Windows.Forms.Label();

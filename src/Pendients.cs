@@ -113,6 +113,7 @@ namespace control_inventario_ce
             {
                 bool hasFound = false;
                 var newPendientes = new List<DocumentItem>();
+                documents = null;
                 try
                 {
                     newPendientes = service.GetPendients(CurrentType);
@@ -274,6 +275,7 @@ namespace control_inventario_ce
                 operation = null;
                 RenderTable();
                 this.productosBtn.Visible = true;
+                this.liberarBtn.Visible = true;
             }
         }
 
@@ -568,7 +570,8 @@ namespace control_inventario_ce
             this.productosBtn = new System.Windows.Forms.ToolBarButton();
             this.liberarBtn = new System.Windows.Forms.ToolBarButton();
             this.icons = new System.Windows.Forms.ImageList();
-            this.timer = new System.Windows.Forms.Timer();
+            this.components = new System.ComponentModel.Container();
+            this.timer = new System.Windows.Forms.Timer(this.components);
             this.panel1.SuspendLayout();
             this.SuspendLayout();
             // 

@@ -62,7 +62,8 @@ namespace control_inventario_ce
             this.eliminarBtn = new System.Windows.Forms.ToolBarButton();
             this.continuarBtn = new System.Windows.Forms.ToolBarButton();
             this.icons = new System.Windows.Forms.ImageList();
-            this.timer = new System.Windows.Forms.Timer();
+            this.components = new System.ComponentModel.Container();
+            this.timer = new System.Windows.Forms.Timer(this.components);
             this.panel1.SuspendLayout();
             this.SuspendLayout();
             // 

@@ -46,14 +46,14 @@ namespace control_inventario_ce
         }
 
         private void check2_CheckStateChanged(object sender, EventArgs e) {
-            if (check1.Checked)
+            if (check2.Checked && check1.Checked)
             {
                 check1.Checked = false;
             }
         }
 
         private void check1_CheckStateChanged(object sender, EventArgs e) {
-            if (check2.Checked)
+            if (check1.Checked && check2.Checked)
             {
                 check2.Checked = false;
             }
@@ -270,7 +270,8 @@ namespace control_inventario_ce
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(PrintProductForm));
             this.icons = new System.Windows.Forms.ImageList();
             this.toolbar = new System.Windows.Forms.ToolBar();
-            this.timer = new System.Windows.Forms.Timer();
+            this.components = new System.ComponentModel.Container();
+            this.timer = new System.Windows.Forms.Timer(this.components);
 
             this.volverBtn = new System.Windows.Forms.ToolBarButton();
             this.imprimirBtn = new System.Windows.Forms.ToolBarButton();

@@ -46,7 +46,8 @@ namespace control_inventario_ce
             this.productList = new System.Windows.Forms.DataGrid();
             this.loading = new System.Windows.Forms.Label();
             this.help = new System.Windows.Forms.Label();
-            this.timer = new System.Windows.Forms.Timer();
+            this.components = new System.ComponentModel.Container();
+            this.timer = new System.Windows.Forms.Timer(this.components);
             this.toolbar = new System.Windows.Forms.ToolBar();
             this.icons = new System.Windows.Forms.ImageList();
             this.volverBtn = new System.Windows.Forms.ToolBarButton();

@@ -65,7 +65,8 @@ namespace control_inventario_ce
             this.agregarBtn = new System.Windows.Forms.ToolBarButton();
             this.eliminarBtn = new System.Windows.Forms.ToolBarButton();
             this.icons = new System.Windows.Forms.ImageList();
-            this.timer = new System.Windows.Forms.Timer();
+            this.components = new System.ComponentModel.Container();
+            this.timer = new System.Windows.Forms.Timer(this.components);
             this.locationList = new System.Windows.Forms.ComboBox();
             this.productList = new System.Windows.Forms.ComboBox();
             this.productLabel = new System.Windows.Forms.Label();

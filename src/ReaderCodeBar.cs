@@ -337,7 +337,8 @@ namespace control_inventario_ce
             this.toolbar = new System.Windows.Forms.ToolBar();
             this.volverBtn = new System.Windows.Forms.ToolBarButton();
             this.continuarBtn = new System.Windows.Forms.ToolBarButton();
-            this.timer = new System.Windows.Forms.Timer();
+            this.components = new System.ComponentModel.Container();
+            this.timer = new System.Windows.Forms.Timer(this.components);
             this.panel1.SuspendLayout();
             this.SuspendLayout();
             // 

@@ -162,7 +162,11 @@ namespace control_inventario_ce
         {
             try
             {
-                this.Storage.SetUser(currentUser);
+                if (!this.Storage.SetUser(currentUser))
+                {
+                    return Result.FAIL;
+                }
+                this.currentUser = currentUser;
                 return Result.OK;
             }
             catch (Exception e)
@@ -1462,7 +1466,7 @@ namespace control_inventario_ce
                 var response = this.DeserializeResponse<object>(e.Message);
                 var message = response.MessageResponse;
                 
-                if(message.ToLower().Contains("wmslite.wmslib"))
+                if(message.ToLower().Contains("at wmslite.wmslib"))
                 {
                     message = message.Substring(0, message.ToLower().IndexOf("at wmslite.wmslib"));
                 }
@@ -1735,7 +1739,7 @@ namespace control_inventario_ce
                
                 var response = this.DeserializeResponse<object>(e.Message);
                 var message = response.MessageResponse;
-                if(message.ToLower().Contains("wmslite.wmslib"))
+                if(message.ToLower().Contains("at wmslite.wmslib"))
                 {
                     message = message.Substring(0, message.ToLower().IndexOf("at wmslite.wmslib"));
                 }
@@ -1924,7 +1928,7 @@ namespace control_inventario_ce
             {
                 var response = this.DeserializeResponse<object>(e.Message);
                 var message = response.MessageResponse;
-                if(message.ToLower().Contains("wmslite.wmslib"))
+                if(message.ToLower().Contains("at wmslite.wmslib"))
                 {
                     message = message.Substring(0, message.ToLower().IndexOf("at wmslite.wmslib"));
                 }
@@ -2061,7 +2065,7 @@ namespace control_inventario_ce
             List<RemoteItem> remoteProducts = new List<RemoteItem>();
             try
             {
-                var remoteJson = this.Request(Service.EndPoint + "/stock/searchitems?Query=" + search, "GET", null);
+                var remoteJson = this.Request(Service.EndPoint + "/stock/searchitems?Query=" + Uri.EscapeDataString(search), "GET", null);
                 var response = this.DeserializeResponse<List<RemoteItem>>(remoteJson);
                 remoteProducts = response.DataResponse;
             }
@@ -2925,7 +2929,7 @@ namespace control_inventario_ce
             }
             finally
             {
-                if (socket != null && socket.Connected)
+                if (socket != null)
                 {
                     socket.Close();
                 }

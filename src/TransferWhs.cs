@@ -46,7 +46,8 @@ namespace control_inventario_ce
             this.destinoLabel = new System.Windows.Forms.Label();
             this.help = new System.Windows.Forms.Label();
             this.destinoCmb = new System.Windows.Forms.ComboBox();
-            this.timer = new System.Windows.Forms.Timer();
+            this.components = new System.ComponentModel.Container();
+            this.timer = new System.Windows.Forms.Timer(this.components);
             this.loading = new System.Windows.Forms.Label();
             this.SuspendLayout();
 
@@ -239,9 +240,9 @@ namespace control_inventario_ce
                 Inventory next = new Inventory();
                 next.Show();
             }
-            catch (System.Exception)
+            catch (System.Exception ex)
             {
-                help.Text = "Debe seleccionarse la bodega de origen y destino para continuar";
+                help.Text = ex is NullReferenceException ? "Debe seleccionarse la bodega de origen y destino para continuar" : "No lograron guardarse las bodegas: " + ex.Message;
             }
         }
     }

@@ -91,7 +91,7 @@ namespace control_inventario_ce.Tests
             Read(service, "A1000", 100);
             Read(service, "B2000", 50);
             var lote = new BatchsSeries(Lines(service).Where(p => p.itemcode == "B2000").ToList());
-            foreach (string[] lot in new[] { new[] { "L-9001", "30" }, new[] { "L-9002", "20" } })
+            foreach (string[] lot in new[] { new[] { "L-9000", "-5" }, new[] { "L-9001", "30" }, new[] { "L-9002", "20" } })
             {
                 Control<TextBox>(lote, "numberText").Text = lot[0];
                 Control<TextBox>(lote, "quantityText").Text = lot[1];
@@ -134,6 +134,31 @@ namespace control_inventario_ce.Tests
         }
 
         [Fact]
+        public void LocationSelectionPlacesNothingOfARowUntickedAfterARefusedSelection()
+        {
+            var service = Login();
+            Open(service, "recepcion", 4501);
+            Read(service, "A1000", 100);
+            Read(service, "B2000", 50);
+            AddBatch(service, "B2000", "L-9001", "2027-01-31");
+            var place = new LocationSelection(Lines(service), "01", "01-A-01-02", false);
+            place.Show();
+            Press(place, "LoadPanels");
+            ((CheckBox)place.Controls.Find("check0", true)[0]).CheckState = CheckState.Checked;
+            ((CheckBox)place.Controls.Find("check1", true)[0]).CheckState = CheckState.Checked;
+            place.Controls.Find("text1", true)[0].Text = "";
+            Press(place, "seleccionar_Click");
+            Assert.Equal("Debes indicar una cantidad para el producto B2000 con lote/serie L-9001", Control<Label>(place, "loading").Text);
+
+            ((CheckBox)place.Controls.Find("check0", true)[0]).CheckState = CheckState.Unchecked;
+            place.Controls.Find("text1", true)[0].Text = "50";
+            Press(place, "seleccionar_Click");
+
+            Assert.Equal(new[] { "A1000 - 0", "B2000 01-A-01-02 50" },
+                Lines(service).Select(p => $"{p.itemcode} {(string.IsNullOrEmpty(p.location) ? "-" : p.location)} {p.location_quantity}").OrderBy(s => s));
+        }
+
+        [Fact]
         public void BatchSerieSelectionTakesNoMoreOfASerialThanTheBinHolds()
         {
             var service = Login();
@@ -145,6 +170,50 @@ namespace control_inventario_ce.Tests
 
             Assert.Equal("La cantidad del lote SN001 no puede ser mayor a 1", Control<Label>(selection, "loading").Text);
             Assert.Null(service.GetBatchSerieTemp());
+        }
+
+        [Fact]
+        public void PendientsOffersLiberarWhichReleasesADocumentTakenOnThisHandheld()
+        {
+            var service = Login();
+            Open(service, "recepcion", 4501);
+            var pendients = new Pendients("recepcion", null);
+            pendients.Show();
+            Press(pendients, "Pendients_GotFocus", null, EventArgs.Empty);
+            Press(pendients, "timer_Tick", null, EventArgs.Empty);
+            Assert.True(Control<ToolBarButton>(pendients, "liberarBtn").Visible);
+
+            Control<DataGrid>(pendients, "pendientsList").CurrentRowIndex = 1;
+            Press(pendients, "liberar_Click");
+            Press(pendients, "timer_Tick", null, EventArgs.Empty);
+
+            Assert.Empty(service.GetPendients("recepcion"));
+            NewDatabase();
+            var maria = Login("22222222-2");
+            Assert.Equal(Result.OK, maria.SaveDocument(maria.GetDocuments("recepcion").Single(d => d.doc_num == 4501)));
+        }
+
+        [Fact]
+        public void DocumentOpensATilesScreenFromItsCaptionToo()
+        {
+            Login();
+            var menu = new Document();
+            typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Control<Label>(menu, "recepcionLabel"), new object[] { EventArgs.Empty });
+
+            Form opened = Application.OpenForms.OfType<Pendients>().Single();
+            opened.Close();
+        }
+
+        [Fact]
+        public void HistoryLocationFormClosedWhileLoadingLoadsNoMore()
+        {
+            Login();
+            var history = new HistoryLocationForm("A1000");
+            history.Show();
+            Press(history, "HistoryLocationForm_GotFocus", null, EventArgs.Empty);
+            history.Close();
+
+            Assert.False(Control<Timer>(history, "timer").Enabled);
         }
 
         [Fact]

@@ -1378,6 +1378,8 @@ namespace control_inventario_ce.Data
                         return true;
                     }
 
+                    cmd.Dispose();
+                    reader.Close();
                     return false;
                 }
 
@@ -1413,6 +1415,8 @@ namespace control_inventario_ce.Data
                         return true;
                     }
 
+                    cmd.Dispose();
+                    reader.Close();
                     return false;
                 }
 
@@ -1457,6 +1461,8 @@ namespace control_inventario_ce.Data
                         });
                     }
 
+                    cmd.Dispose();
+                    reader.Close();
                     return warehouses;
                 }
 
@@ -1645,6 +1651,8 @@ namespace control_inventario_ce.Data
 
                     if (!reader.HasRows)
                     {
+                        cmd.Dispose();
+                        reader.Close();
                         return null;
                     }
 
