@@ -125,7 +125,7 @@ namespace control_inventario_ce {
                 } else {
                     List<Product> newProducts = new List<Product>();
                     for (int i = 0; i < workProducts.Count; i++) {
-                        // a copy: the caller's rows stay as they were unless every selected row is valid
+                        // a copy: a refused selection leaves the caller's rows as they were; the placed rows reach the store through AssignProductLocations
                         Product p = Newtonsoft.Json.JsonConvert.DeserializeObject<Product>(Newtonsoft.Json.JsonConvert.SerializeObject(workProducts[i]));
                         if (!selected.ContainsKey(i)) {
                             newProducts.Add(p);

@@ -198,9 +198,10 @@ namespace control_inventario_ce.Tests
         {
             Login();
             var menu = new Document();
+            var shown = Application.OpenForms.OfType<Pendients>().ToList();
             typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Control<Label>(menu, "recepcionLabel"), new object[] { EventArgs.Empty });
 
-            Form opened = Application.OpenForms.OfType<Pendients>().Single();
+            Form opened = Application.OpenForms.OfType<Pendients>().Except(shown).Single();
             opened.Close();
         }
 
