@@ -162,12 +162,7 @@ namespace control_inventario_ce
         {
             try
             {
-                if (!this.Storage.SetUser(currentUser))
-                {
-                    return Result.FAIL;
-                }
-                this.currentUser = currentUser;
-                return Result.OK;
+                return this.SaveUser(currentUser);
             }
             catch (Exception e)
             {
